@@ -1,0 +1,10 @@
+namespace SELSALIO.Game.Common
+{
+public class LGMActiveObject : LGMGameObject
+{
+public LGMActiveObject()
+{
+}
+}//class
+
+}//namespace

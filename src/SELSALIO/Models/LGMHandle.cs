@@ -1,0 +1,12 @@
+using SELSALIO;
+using SELSALIO.Common; 
+
+namespace SELSALIO.Models
+{
+	public class LGMHandle: LGMObject
+	{
+		public LGMHandle()
+	    {
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using SELSALIO;
+using SELSALIO.Common; 
+
+namespace SELSALIO.Models
+{
+	public class LGMHelp: LGMObject
+	{
+		#region Lifecycle
+		
+		public LGMHelp()
+	    {
+		}
+		#endregion
+	}
+}
