@@ -2,7 +2,6 @@ using UnityEngine;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Models;
 using SELSALIO.Session;
 using SELSALIO.Storage;
 

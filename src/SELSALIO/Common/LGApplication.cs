@@ -12,8 +12,6 @@ using SELSALIO.Common.Events;
 using SELSALIO.Common.Threads;
 using SELSALIO.Session;
 using SELSALIO.Storage;
-using SELSALIO.Bank;
-using SELSALIO.Bank.Purchase;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Common.Modal;
 
@@ -149,7 +147,7 @@ namespace SELSALIO.Common
             return m_root;
         }
 
-        public static void create()
+        public static void create(LGRoot root)
         {
             Debug.Log("\nstart application\n\n");
 
@@ -158,7 +156,9 @@ namespace SELSALIO.Common
                 return;
             }
 
+            m_root = root;
             m_application = new LGApplication();
+            app().create();
             app().start(1, 10);
         }
 

@@ -6,9 +6,6 @@ using SELSALIO.Common;
 
 using SELSALIO.Common.Events;
 
-using Data.Client.Get;
-using Data.Client.Response;
-using Data.Common.Response;
 
 namespace SELSALIO.Common
 {

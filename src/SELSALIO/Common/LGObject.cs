@@ -43,6 +43,9 @@ namespace SELSALIO.Common {
 		public LGEvent eventDelay(string name, object data, long error) {
 			return LGApplication.app().manager().eventDelay(this, name, data, error);
 		}
+		public LGEvent eventSend(string name, object data) {
+			return eventSend(name, data, 0);
+		}
 		public LGEvent eventSend(string name, object data, long error) {
 			return LGApplication.app().manager().eventSend(this, name, data, error);
 		}

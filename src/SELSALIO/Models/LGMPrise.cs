@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
-using Stores;
 using SELSALIO.Common;
-using SELSALIO.Networking;
 
 namespace SELSALIO.Models
 {

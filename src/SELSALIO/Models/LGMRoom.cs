@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Stores;
 using SELSALIO.Common;
 
 namespace SELSALIO.Models

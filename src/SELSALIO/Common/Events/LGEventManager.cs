@@ -70,6 +70,7 @@ namespace SELSALIO.Common.Events
 
         protected override void onDestroy()
         {
+            m_manager = null;
             lock (m_lock)
             {
                 if (m_schedule != null)

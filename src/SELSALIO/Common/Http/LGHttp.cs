@@ -10,6 +10,8 @@ namespace SELSALIO.Common.Http
 
     public delegate void lgCallbackHttp(HTTPRequest request, HTTPResponse response);
 
+    public delegate void lgCallback(LGEvent e);
+
 
     public class LGHttp : LGObjectUpdate
     {

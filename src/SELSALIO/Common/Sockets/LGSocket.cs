@@ -180,7 +180,7 @@ namespace SELSALIO.Common.Sockets
 	  
 	  m_state = stateDisconnecting;
 	  
-	  m_stream.Dispose();
+	  if (m_stream != null) m_stream.Dispose();
 	  m_socket.Close(); // Use onThread the socket occur an error when closes this
 	  
 	  m_threadRead.stop(); 
@@ -204,7 +204,7 @@ namespace SELSALIO.Common.Sockets
 		return;
 	  }
  
-	  m_thread.stop(); 
+	  if (m_thread != null) m_thread.stop(); 
 	  m_thread = null; 
 	  m_threadRead = null; 
 	  m_threadWrite = null; 

@@ -288,7 +288,7 @@ namespace SELSALIO.Common.Sockets
 	
 	public void disconnect() // force disconnection
 	{
-	  m_state = LGSocket.stateDisconnecting;
+	  m_state = stateDisconnect;
 	  m_error = errorNone;
 	  if (m_socket.isConnect())
 	  {

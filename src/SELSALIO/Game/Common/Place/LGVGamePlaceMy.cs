@@ -3,7 +3,6 @@ using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
-using Stores;
 
 namespace SELSALIO.Game.Common.Place
 {

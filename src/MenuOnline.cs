@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class MenuOnline : MonoBehaviour
+{
+	public static MenuOnline instance;
+	public static bool testServer = false;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	public void UnlockAchievement(string id)
+	{
+		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
+	}
+}
