@@ -256,7 +256,7 @@ namespace SELSALIO.Common
             if (m_usersContact != null) m_usersContact.Clear();
             if (m_usersIgnore != null)  m_usersIgnore.Clear();
 
-            m_awards.Clear();
+            if (m_awards != null) m_awards.Clear();
 
             this.eventUnscheduleAll();
             this.eventUnsignAll();

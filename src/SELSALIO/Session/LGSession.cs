@@ -113,6 +113,7 @@ namespace SELSALIO.Session
 			eventUnsignAll();
 
 			m_sleep = true;
+			m_socket.close();
 			m_socket.destroy();
 
 			base.onDestroy();
