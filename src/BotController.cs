@@ -202,13 +202,13 @@ public class BotController : MonoBehaviour
 		if (index != -1)
 			selected[index] = true;
 
-		min = 100;
+		min = 200;
 		if (index == -1)
 		{
 			for (int i = 0; i < selectPlayer.childCount; i++)
 			{
-				if (playerCards[i].nominal > nom &&
-				   playerCards[i].nominal > min && !selected[i])
+				if (playerCards[i].nominal > nom && playerCards[i].nominal > 100 &&
+				   playerCards[i].nominal < min && !selected[i])
 				{
 					min = playerCards[i].nominal;
 					index = i;
@@ -278,7 +278,7 @@ public class BotController : MonoBehaviour
 			yield break;
 
 		GameCombinationCheck GCC = selectPlayer.GetComponent<GameCombinationCheck>();
-		string[] mSuit = new string[4] { "Diamond_0", "Spade_0", "Heart_0", "Club_0" };
+		string[] mSuit = new string[4] { "0_Diamond", "0_Spade", "0_Heart", "0_Club" };
 		for (int i = 0; i < mSuit.Length; i++)
 		{
 			int[] arr;

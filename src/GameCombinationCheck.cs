@@ -52,6 +52,7 @@ public class GameCombinationCheck : NetworkBehaviour {
 	}
 	
 	private void Reset() {
+		combination = 0;
 		ResetCombination( false );
 	}
 	

@@ -19,4 +19,13 @@ public class GameGUI : MonoBehaviour
 			connectionLost.SetActive(true);
 		}
 	}
+
+	public enum Mode
+	{
+		EASY,
+		HARD
+	}
+
+	public static bool localGame;
+	public Mode currentMode;
 }

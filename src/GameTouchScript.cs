@@ -150,4 +150,24 @@ public class GameTouchScript : NetworkBehaviour {
 	void CmdResetCombinations() {
 		LocalGameController.instance.CallRpcResetPlayersCombination();
 	}
+
+	public void CallCmdCardMove(GameObject card) {
+		CmdCardMove(card);
+	}
+
+	public void CallCmdFindCard(GameObject card) {
+		CmdFindCard(card);
+	}
+
+	public void CallCmdResetNewTurn(int c) {
+		CmdResetNewTurn(c);
+	}
+
+	public void CallCmdNextButton() {
+		CmdNextButton();
+	}
+
+	public void CallCmdResetCombinations() {
+		CmdResetCombinations();
+	}
 }

@@ -164,6 +164,8 @@ public class LocalGameController : NetworkBehaviour {
 				if (GameGUI.instance.currentMode == GameGUI.Mode.EASY) {
 					if (Random.value > 0.5f) {
 						gcc[i].DropCombination();
+					} else {
+						break;
 					}
 				} else {
 					gcc[i].DropCombination();
@@ -295,5 +297,30 @@ public class LocalGameController : NetworkBehaviour {
         break;
     }
     return tempValue + points;
+	}
+
+	public void CallCmdResetPlayersCombination () {
+		CmdResetPlayersCombination();
+	}
+	public void CallRpcResetPlayersCombination () {
+		RpcResetPlayersCombination();
+	}
+	public void CallRpcNextRound (int exPlayer, int cardDeal, int numPlayers) {
+		RpcNextRound(exPlayer, cardDeal, numPlayers);
+	}
+	public bool NetworknewTurn {
+		get { return newTurn; }
+		set { newTurn = value; }
+	}
+	public int Networkwinner {
+		get { return winner; }
+		set { winner = value; }
+	}
+	public int NetworkreadyPlayers {
+		get { return readyPlayers; }
+		set {
+			OnPlayerReady(value);
+			readyPlayers = value;
+		}
 	}
 }

@@ -88,6 +88,8 @@ namespace UnityEngine
 	{
 		// Seconds since the start at the beginning of this frame.
 		public static float time { get { return UnityHost.s_time; } }
+		// When above 0, each frame advances the time by 1/captureFramerate seconds, whatever the real time.
+		public static int captureFramerate { get { return UnityHost.s_captureFramerate; } set { UnityHost.s_captureFramerate = value; } }
 		public static float deltaTime { get { return UnityHost.s_deltaTime; } }
 		public static int frameCount { get { return UnityHost.s_frameCount; } }
 		public static float realtimeSinceStartup { get { return (float)UnityHost.s_clock.Elapsed.TotalSeconds; } }

@@ -57,6 +57,12 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+		}
+
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -107,6 +113,35 @@ namespace UnityEngine
 			Quaternion q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
 			float len = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return len < 1e-6f ? identity : new Quaternion(q.x / len, q.y / len, q.z / len, q.w / len);
+		}
+
+		// Rotation by z, then x, then y degrees (Unity's order).
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return AngleAxis(y, new Vector3(0f, 1f, 0f)) * AngleAxis(x, new Vector3(1f, 0f, 0f)) * AngleAxis(z, new Vector3(0f, 0f, 1f));
+		}
+
+		public static Quaternion Euler(Vector3 euler)
+		{
+			return Euler(euler.x, euler.y, euler.z);
+		}
+
+		// Degrees in [0, 360), the inverse of Euler.
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				float ex = (float)Math.Asin(Math.Max(-1f, Math.Min(1f, 2f * (w * x - y * z))));
+				float ey = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
+				float ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
+				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
+			}
+		}
+
+		private static float Degrees(float rad)
+		{
+			float d = rad * Mathf.Rad2Deg % 360f;
+			return d < 0f ? d + 360f : d;
 		}
 
 		public static Quaternion Inverse(Quaternion q)
@@ -191,7 +226,12 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static readonly System.Random s_random = new System.Random();
+		private static System.Random s_random = new System.Random();
+
+		public static void InitState(int seed)
+		{
+			s_random = new System.Random(seed);
+		}
 
 		// An int in [min, max) (min when max <= min).
 		public static int Range(int min, int max)

@@ -42,6 +42,11 @@ namespace UnityEngine
 		{
 		}
 
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)

@@ -417,6 +417,14 @@ namespace UnityEngine
 			return null;
 		}
 
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in UnityHost.SceneObjects())
+				if (go.m_tag == tag && go.activeInHierarchy)
+					return go;
+			return null;
+		}
+
 		// Preorder list of go and its descendants (only those active in the hierarchy unless includeInactive).
 		internal static List<GameObject> Subtree(GameObject go, bool includeInactive)
 		{
@@ -598,6 +606,14 @@ namespace UnityEngine
 			return Find(n);
 		}
 
+		public void SetAsLastSibling()
+		{
+			if ((object)m_parent == null)
+				return;
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Add(this);
+		}
+
 		public Vector3 localPosition
 		{
 			get { return m_localPosition; }
@@ -626,6 +642,12 @@ namespace UnityEngine
 		{
 			get { return (object)m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public IEnumerator GetEnumerator()

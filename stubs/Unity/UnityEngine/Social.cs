@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Social API (Social, SocialPlatforms.ILocalUser): a desktop player has no social platform,
+// Stand-in for UnityEngine's Social API (Social, SocialPlatforms.ISocialPlatform and ILocalUser): a desktop player has no social platform,
 // so authentication and achievement reports answer false, on the frame loop.
 using System;
 using UnityEngine.SocialPlatforms;
@@ -8,6 +8,12 @@ namespace UnityEngine
 	public static class Social
 	{
 		private static readonly ILocalUser s_localUser = new NoLocalUser();
+		private static readonly ISocialPlatform s_active = new NoPlatform();
+
+		public static ISocialPlatform Active
+		{
+			get { return s_active; }
+		}
 
 		public static ILocalUser localUser
 		{
@@ -20,8 +26,21 @@ namespace UnityEngine
 				UnityHost.Post(() => callback(false));
 		}
 
+		private sealed class NoPlatform : ISocialPlatform
+		{
+			public ILocalUser localUser
+			{
+				get { return s_localUser; }
+			}
+		}
+
 		private sealed class NoLocalUser : ILocalUser
 		{
+			public bool authenticated
+			{
+				get { return false; }
+			}
+
 			public void Authenticate(Action<bool> callback)
 			{
 				if (callback != null)
@@ -33,8 +52,15 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
+	public interface ISocialPlatform
+	{
+		ILocalUser localUser { get; }
+	}
+
 	public interface ILocalUser
 	{
+		bool authenticated { get; }
+
 		void Authenticate(Action<bool> callback);
 	}
 }

@@ -1,6 +1,6 @@
 // The stand-in's own host side (not a Unity API). A host (the example, the tests) builds its GameObjects and calls
 // UnityHost.Step() in a loop on one thread (its "main thread"); one call is one frame:
-//   1. Time.time/deltaTime/frameCount advance from a real clock (Stopwatch);
+//   1. Time.time/deltaTime/frameCount advance from a real clock (Stopwatch), or by 1/Time.captureFramerate when that is set;
 //   2. scenes asked for by SceneManager.LoadScene since the last frame are loaded (the action the host registered);
 //   3. the actions queued by Post (from any thread; e.g. the BestHTTP stand-in's responses) run;
 //   4. Start of the behaviours that are active and enabled and not started yet;
@@ -25,7 +25,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public static class UnityHost
+	public static partial class UnityHost
 	{
 		// SETTINGS (kept by Reset)
 
@@ -56,6 +56,8 @@ namespace UnityEngine
 		internal static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
 		internal static float s_time;
 		internal static float s_deltaTime;
+		internal static float s_realTime;
+		internal static int s_captureFramerate;
 		internal static int s_frameCount;
 		private static volatile int s_generation;
 		private static bool s_quitSent;
@@ -74,8 +76,9 @@ namespace UnityEngine
 		public static void Step()
 		{
 			float now = (float)s_clock.Elapsed.TotalSeconds;
-			s_deltaTime = now - s_time;
-			s_time = now;
+			s_deltaTime = s_captureFramerate > 0 ? 1f / s_captureFramerate : now - s_realTime;
+			s_realTime = now;
+			s_time += s_deltaTime;
 			s_frameCount++;
 
 			if (s_sceneLoads.Count > 0)
@@ -271,6 +274,8 @@ namespace UnityEngine
 				s_clock.Restart();
 				s_time = 0f;
 				s_deltaTime = 0f;
+				s_realTime = 0f;
+				s_captureFramerate = 0;
 				s_frameCount = 0;
 				QuitRequested = false;
 				s_quitSent = false;

@@ -1,0 +1,7 @@
+using System.Collections;
+using UnityEngine;
+
+public interface ICards {
+	IEnumerator AddCard (Transform card);
+	void RepositionAllCards ();
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine's inspector and editor attributes (HideInInspector, ExecuteInEditMode): markers only, as
+// there is no inspector or editor here.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+}
