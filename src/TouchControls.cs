@@ -10,7 +10,7 @@ public class TouchControls : NetworkBehaviour {
 	[HideInInspector]	public int nextPlayer;
 	[HideInInspector]	public bool firstTurn;
 	[HideInInspector]	public bool pass;
-	[HideInInspector]	public int turnCardsCount;						// cards of this turn on their slots
+	[HideInInspector]	public int turnCardsCount;						// cards of this turn landed on their slots
 	[HideInInspector]	public int cardCountOtherPlayer;				// cards given by the player who answers
 	[SyncVar]	[HideInInspector]	public int suitCount = 1;				// cards of the lead
 

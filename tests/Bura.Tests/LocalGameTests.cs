@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-public class LocalGameTests
+public class LocalGameTests : IDisposable
 {
 	static readonly string[] Suits = { "Spade", "Club", "Diamond", "Heart" };
 	static readonly string[] Ranks = { "6", "7", "8", "9", "J", "Q", "K", "10", "A" };
@@ -21,6 +21,11 @@ public class LocalGameTests
 	Button next, combine;
 	Transform piles;
 	int lastClick;
+
+	public void Dispose()
+	{
+		UnityHost.RethrowExceptions = false;
+	}
 
 	void Table(int players, GameGUI.Mode mode, int seed)
 	{
@@ -235,6 +240,7 @@ public class LocalGameTests
 				int winner = Winner(trick, start, players);
 				Assert.All(trick.Where(c => c != null), c => Assert.Same(piles.GetChild(winner), FindCard(c).parent));
 				string[] lead = trick.Take(4).Where(c => c != null).ToArray();
+				Assert.True(lead.Length > 2 || lead.All(c => Suit(c) == Suit(lead[0])));
 				if (start != 0 && lead.Length > 1 && lead.Length < 4 && lead.All(c => Suit(c) == Suit(lead[0])))
 					botSuitLeads++;
 				trick = new string[0];
@@ -254,7 +260,7 @@ public class LocalGameTests
 		Assert.Equal(points[0] == points.Max() ? "You won" : "You lost", gui.tResult.text);
 		Assert.Equal(mode == GameGUI.Mode.HARD, botSuitLeads > 0);
 
-		Run(() => false, 20);
+		Run(() => false, 20);		// the player looks at the result
 		gc.ButtonRestart();
 		Assert.True(Run(() => gc.startGame));
 		Assert.False(GUIController.endGame);
@@ -267,5 +273,63 @@ public class LocalGameTests
 	static Transform FindCard(string name)
 	{
 		return UnityEngine.Object.FindObjectsOfType<GameCardController>().First(c => c.name == name).transform;
+	}
+
+	// while the trump is shown: the player gets these cards in place of others of his hand
+	static void Give(int player, params string[] cards)
+	{
+		foreach (string name in cards)
+		{
+			Transform card = FindCard(name), from = card.parent;
+			Assert.NotSame(gc.deck.transform.GetChild(0), card);
+			if (from != Hand(player))
+			{
+				Hand(player).Cast<Transform>().First(c => !cards.Contains(c.name)).SetParent(from);
+				card.SetParent(Hand(player));
+			}
+		}
+	}
+
+	static string[] Cards(string rank, params string[] suits)
+	{
+		return suits.Select(s => "c_" + s + "_" + rank).ToArray();
+	}
+
+	[Fact]
+	public void CombinationTakesTheLeadAndABotBeatsItWithItsCheapestTrumps()
+	{
+		Table(2, GameGUI.Mode.EASY, 1);
+		gc.ButtonStart(2);
+		Assert.True(Run(() => gc.trumpCard != null));
+		string trump = gc.trumpCard;
+		string[] other = Suits.Where(s => s != trump).ToArray();
+		Give(0, Cards("10", Suits));
+		Give(1, Cards("A", other[0], trump).Concat(Cards("6", trump)).Concat(Cards("7", trump)).ToArray());
+		Hand(0).GetComponent<GameHandController>().SortCards();
+		Assert.True(Run(() => gc.startGame));
+
+		Assert.Equal("4 ends", combine.GetComponentInChildren<Text>().text);
+		combine.onClick.Invoke();
+		Assert.Equal(4, Desk().Take(4).Count(c => c != null));
+		Assert.True(Run(() => tc.startPlayer == 1 && gc.newTurn && tc.firstTurn));
+		Assert.Equal(8, piles.GetChild(1).childCount);
+		Assert.Equal(new[] { 0, 40 + 11 + 11 }, gui.points.Take(2));
+		Assert.Equal(4, Hand(0).childCount);
+		Assert.Equal(4, Hand(1).childCount);
+	}
+
+	[Fact]
+	public void CombinationOfAnEarlierDealIsNotReportedAgain()
+	{
+		Table(2, GameGUI.Mode.EASY, 1);
+		gc.ButtonStart(2);
+		Assert.True(Run(() => gc.trumpCard != null));
+		string[] other = Suits.Where(s => s != gc.trumpCard).ToArray();
+		GameCombinationCheck bot = Hand(1).GetComponent<GameCombinationCheck>();
+		Give(1, new[] { "6", "7", "8", "9" }.SelectMany(r => Cards(r, other[0])).ToArray());
+		Assert.Equal(1, bot.CheckForCombinations());
+		gc.CallRpcResetPlayersCombination();
+		Give(1, Cards("A", other).Concat(Cards("6", other[0])).ToArray());
+		Assert.Equal(0, bot.CheckForCombinations());
 	}
 }
