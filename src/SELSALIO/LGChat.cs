@@ -461,7 +461,7 @@ public class LGChat : Common.LGObject
 		Session.LGSessionRequest request = (Session.LGSessionRequest)e.m_data;
 		Common.LGData cmd = request.cmd();
 
-		string roomId = cmd.attrStr("room.id");
+		string roomId = cmd.attrStr("message.room_id");
 		if (m_name != roomId) return;
 
 		int userFromId = cmd.attrInt("message.user_from_id");
@@ -473,7 +473,7 @@ public class LGChat : Common.LGObject
 		if (sender == null) return;
 
 		Models.LGMUser receiver = user(userToId);
-		if (receiver == null) return;
+		if (receiver == null && userToId != 0) return;
 
 		if (text.Length > 6 && text.IndexOf("_lang=", 0) == 0)
 		{
@@ -653,7 +653,7 @@ public class LGChat : Common.LGObject
 
 		string text = cmd.attrStr("message.text");
 		text = WWW.UnEscapeURL(text);
-		int gift = cmd.attrInt("message.gift");
+		int gift = cmd.attrInt("message.gift_id");
 
 		if (text.Length > 6 && text.IndexOf("_lang=", 0) == 0)
 		{
@@ -752,7 +752,7 @@ public class LGChat : Common.LGObject
 			text = indexLanguage >= 0 ? text.Substring(indexLanguage + 1) : text;
 		}
 
-		int gift = cmd.attrInt("message.gift");
+		int gift = cmd.attrInt("message.gift_id");
 
 		if (!sender.m_ignore)
 		{

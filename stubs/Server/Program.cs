@@ -16,6 +16,7 @@ static class Program
 
 		Session.Register(Net.Commands);
 		Contacts.Register(Net.Commands);
+		Chat.Register(Net.Commands);
 		Web.Register(Net.Routes);
 
 		Net.Run(Port);

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+using SELSALIO.Chat;
+using SELSALIO.Models;
+using Xunit;
+
+public class ChatTests
+{
+	// the program's chat of a table, opened as the game view does (LGVGame.chatCreate)
+	static LGChat enter(int table)
+	{
+		LGChat chat = LGChat.lgChat();
+		chat.open(table);
+		chat.enter();
+		Assert.True(Host.Run(() => chat.isEnter()), "entered");
+		return chat;
+	}
+
+	static List<LGChatMessage> history(int table)
+	{
+		return LGChat.s_chatHistory[table.ToString()];
+	}
+
+	static string text(string s)
+	{
+		return "_lang=en_" + WebUtility.UrlEncode(s);
+	}
+
+	[Fact]
+	public void TwoUsersInARoomSeeEachOthersMessagesGiftsAndInvites()
+	{
+		Host.Start("chat-room-a");
+		LGChat chat = enter(201);
+		RawUser b = new RawUser("chat-room-b", 201);
+		Assert.True(Host.Run(() => chat.user(b.id) != null));
+
+		Assert.True(chat.send(LGChatMessage.lgMessage(LGChatMessage.typeRoomMessage, "hello b")));
+		Assert.True(Host.Run(() => history(201).Count == 3));
+		b.send("/chat/room_message", b.message(text("hello a")));
+		b.send("/chat/room_gift", b.message(text("for you"), new XAttribute("gift_id", 3)));
+		b.send("/chat/room_message", b.message(WebUtility.UrlEncode("<data><invite handle=\"bura\" room=\"1\" count=\"2\" bet=\"500\" id=\"7\"/></data>")));
+
+		Assert.True(Host.Run(() => history(201).Count == 6));
+		List<LGChatMessage> h = history(201);
+		Assert.Equal(new[] { LGChatMessage.typeEnter, LGChatMessage.typeUserAdd, LGChatMessage.typeSend,
+			LGChatMessage.typeRoomMessage, LGChatMessage.typeRoomGift, LGChatMessage.typeRoomMessage }, h.Select(m => m.m_type));
+		Assert.Equal("hello b", h[2].m_text);
+		Assert.Equal(new[] { b.id, b.id, b.id }, h.Skip(3).Select(m => m.m_sender.m_id));
+		Assert.Equal("hello a", h[3].m_text);
+		Assert.Equal(3, h[4].m_gift);
+		Assert.Equal("/bura/1/7", h[5].m_path);
+
+		Assert.True(Host.Run(() => b.pushed("/chat/room_message").Any()));
+		Assert.Equal(text("hello b"), (string)b.pushed("/chat/room_message").Single().Element("message").Attribute("text"));
+	}
+
+	[Fact]
+	public void PrivateMessageReachesTheAddresseeOnly()
+	{
+		Host.Start("chat-private-a");
+		LGChat chat = enter(202);
+		RawUser b = new RawUser("chat-private-b", 202);
+		RawUser c = new RawUser("chat-private-c", 202);
+		Assert.True(Host.Run(() => chat.user(c.id) != null));
+
+		LGChatMessage message = LGChatMessage.lgMessage(LGChatMessage.typeUserMessage, "psst");
+		message.m_receiver = chat.user(b.id);
+		Assert.True(chat.send(message));
+
+		Assert.True(Host.Run(() => b.pushed("/chat/user_message").Any()));
+		Assert.Equal(text("psst"), (string)b.pushed("/chat/user_message").Single().Element("message").Attribute("text"));
+		c.send("/chat/room_info", new XElement("room", new XAttribute("id", 202)));
+		Assert.Empty(c.pushed("/chat/user_message"));
+		Assert.True(Host.Run(() => history(202).Count == 4));
+		Assert.Equal(b.id, history(202)[3].m_receiver.m_id);
+	}
+
+	[Fact]
+	public void EmptyMessageIsRefusedAndNotKept()
+	{
+		Host.Start("chat-empty-a");
+		LGChat chat = enter(203);
+		RawUser b = new RawUser("chat-empty-b", 203);
+		Assert.True(Host.Run(() => chat.user(b.id) != null));
+		long error = -1;
+		Host.app.manager().eventSign(this, chat.eventName(), e => error = e.m_error);
+
+		Assert.True(chat.send(LGChatMessage.lgMessage(LGChatMessage.typeRoomMessage, "")));
+
+		Assert.True(Host.Run(() => error >= 0));
+		Assert.Equal(LGMError.errorUnknown, error);
+		Assert.Equal(2, history(203).Count);
+		b.send("/chat/room_info", new XElement("room", new XAttribute("id", 203)));
+		Assert.Empty(b.pushed("/chat/room_message"));
+	}
+
+	// another user beside the program: a game socket speaking the server's pack protocol, logged in and in the room
+	class RawUser
+	{
+		readonly NetworkStream m_stream;
+		readonly BlockingCollection<XElement> m_in = new BlockingCollection<XElement>();
+		readonly List<XElement> m_pushes = new List<XElement>();
+		readonly int m_room;
+		int m_seq;
+		public int id;
+
+		public RawUser(string vendor, int room)
+		{
+			m_room = room;
+			m_stream = new TcpClient("127.0.0.1", Host.port).GetStream();
+			new Thread(read) { IsBackground = true }.Start();
+			XElement reply = send("/session/open", new XElement("user", new XAttribute("guest", 1), new XAttribute("vendor", vendor)));
+			id = (int)reply.Element("user").Attribute("id");
+			send("/chat/user_add", new XElement("room", new XAttribute("id", room), new XAttribute("password", ""), new XAttribute("user_id", id)));
+		}
+
+		void read()
+		{
+			List<byte> pack = new List<byte>();
+			for (int b = m_stream.ReadByte(); b >= 0; b = m_stream.ReadByte())
+			{
+				if (b != 0)
+				{
+					pack.Add((byte)b);
+					continue;
+				}
+				foreach (XElement el in XElement.Parse(Encoding.UTF8.GetString(pack.ToArray())).Elements())
+				{
+					m_in.Add(el);
+				}
+				pack.Clear();
+			}
+		}
+
+		public XElement message(string s, params XAttribute[] more)
+		{
+			return new XElement("message", new XAttribute("room_id", m_room), new XAttribute("user_from_id", id),
+				new XAttribute("personal", 0), new XAttribute("text", s), more);
+		}
+
+		// sends a request and waits for its reply; pushes that come first are kept
+		public XElement send(string path, XElement item)
+		{
+			int rid = ++m_seq;
+			XElement cmd = new XElement("cmd_cts", new XAttribute("id", rid), new XAttribute("path", path), item);
+			m_stream.Write(Encoding.UTF8.GetBytes("<pack>" + cmd + "</pack>\0"));
+			XElement el;
+			while (m_in.TryTake(out el, 10000))
+			{
+				if (el.Name == "msg_stc" && (int)el.Attribute("id") == rid)
+				{
+					Assert.Equal("0", (string)el.Attribute("error"));
+					return el;
+				}
+				m_pushes.Add(el);
+			}
+			throw new TimeoutException(path);
+		}
+
+		public List<XElement> pushed(string path)
+		{
+			XElement el;
+			while (m_in.TryTake(out el))
+			{
+				m_pushes.Add(el);
+			}
+			return m_pushes.Where(p => (string)p.Attribute("path") == path).ToList();
+		}
+	}
+}
