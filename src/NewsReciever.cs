@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;

@@ -17,6 +17,7 @@ static class Program
 		Session.Register(Net.Commands);
 		Contacts.Register(Net.Commands);
 		Web.Register(Net.Routes);
+		News.Register(Net.Routes);
 
 		Net.Run(Port);
 		return 0;

@@ -255,7 +255,7 @@ namespace UnityEngine
 	}
 
 	// Only the URL escaping of Unity's WWW: form style (space as '+', UTF-8 %XX), and its inverse.
-	public static class WWW
+	public partial class WWW
 	{
 		public static string EscapeURL(string s)
 		{

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class SmartText : MonoBehaviour {
+
+    public void SetText(string content)
+    {
+        GetComponent<Text>().text = content;
+    }
+}
