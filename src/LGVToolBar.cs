@@ -3,8 +3,6 @@ using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Common.Events;
-using SELSALIO.Team;
-using SELSALIO.States;
 
 public class LGVToolBar : LGVObject
 {

@@ -4,14 +4,7 @@ using SELSALIO.Common;
 using SELSALIO.Session;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Models;
-using SELSALIO.Systems;
 using SELSALIO.Common.Events;
-using SELSALIO.Net;
-using SELSALIO.Team;
-using SELSALIO.States;
-using SELSALIO.Menu;
-using SELSALIO.Common.Network;
-using SELSALIO.Bookies;
 
 public class LGVToolBarLobby : LGVToolBar
 { 

@@ -109,6 +109,24 @@ namespace UnityEngine
 			return len < 1e-6f ? identity : new Quaternion(q.x / len, q.y / len, q.z / len, q.w / len);
 		}
 
+		// Angles in degrees in [0, 360), for the Unity order (z, then x, then y).
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				float ex = (float)Math.Asin(Math.Max(-1f, Math.Min(1f, 2f * (w * x - y * z))));
+				float ey = (float)Math.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
+				float ez = (float)Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
+				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
+			}
+		}
+
+		private static float Degrees(float radians)
+		{
+			float d = radians * Mathf.Rad2Deg % 360f;
+			return d < 0f ? d + 360f : d;
+		}
+
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;

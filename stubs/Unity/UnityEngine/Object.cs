@@ -598,6 +598,24 @@ namespace UnityEngine
 			return Find(n);
 		}
 
+		// True for parent itself and for any transform below it.
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; (object)t != null; t = t.m_parent)
+				if (ReferenceEquals(t, parent))
+					return true;
+			return false;
+		}
+
+		// Moves this transform to the end of its parent's children.
+		public void SetAsLastSibling()
+		{
+			if ((object)m_parent == null)
+				return;
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Add(this);
+		}
+
 		public Vector3 localPosition
 		{
 			get { return m_localPosition; }

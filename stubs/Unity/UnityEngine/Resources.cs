@@ -61,7 +61,11 @@ namespace UnityEngine
 		Clamp,
 	}
 
-	public class Texture2D : Object
+	public class Texture : Object
+	{
+	}
+
+	public class Texture2D : Texture
 	{
 		private int m_width;
 		private int m_height;

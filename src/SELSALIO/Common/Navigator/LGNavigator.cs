@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SELSALIO.Common.Utils;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Hardware;
-using SELSALIO.Common.Net;
-using SELSALIO.Common.Net.Http;
 using SELSALIO.Common.Navigator;
-using SELSALIO.Common.Resource;
 using PCSG;
 
 using SELSALIO.Models;

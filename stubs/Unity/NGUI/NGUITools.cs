@@ -1,0 +1,21 @@
+// Stand-in for NGUI's NGUITools helpers: AddChild (an instance of a prefab under a parent, at the parent's origin,
+// keeping the instance's "(Clone)" name) and Destroy.
+using UnityEngine;
+
+public static class NGUITools
+{
+	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	{
+		GameObject go = (GameObject)Object.Instantiate(prefab, parent.transform);
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
+		go.transform.localScale = Vector3.one;
+		return go;
+	}
+
+	public static void Destroy(Object obj)
+	{
+		if (obj != null)
+			Object.Destroy(obj);
+	}
+}

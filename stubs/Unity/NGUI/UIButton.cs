@@ -1,0 +1,42 @@
+// Stand-in for NGUI's UIButton (sprite names per state, enabled flag; a click runs its onClick delegates) and
+// EventDelegate (a callback kept in lists such as onClick and a tween's onFinished).
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	public bool isEnabled = true;
+	public string normalSprite;
+	public string hoverSprite;
+	public string pressedSprite;
+	public string disabledSprite;
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	// Sent when the button is clicked.
+	void OnClick()
+	{
+		if (isEnabled)
+			EventDelegate.Execute(onClick);
+	}
+}
+
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	private readonly Callback m_callback;
+
+	public EventDelegate(Callback callback)
+	{
+		m_callback = callback;
+	}
+
+	public static void Execute(List<EventDelegate> list)
+	{
+		if (list == null)
+			return;
+		foreach (EventDelegate d in list.ToArray())
+			if (d.m_callback != null)
+				d.m_callback();
+	}
+}
