@@ -18,6 +18,7 @@ static class Program
 		Contacts.Register(Net.Commands);
 		Chat.Register(Net.Commands);
 		Web.Register(Net.Routes);
+		News.Register(Net.Routes);
 
 		Net.Run(Port);
 		return 0;
