@@ -50,6 +50,19 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Execute(onFinished);
 	}
 
+	// back to the start value; the tween plays again from there when enabled
+	public void ResetToBeginning()
+	{
+		m_beginTime = Time.time;
+		OnUpdate(0f);
+	}
+
+	public void PlayForward()
+	{
+		m_beginTime = Time.time;
+		enabled = true;
+	}
+
 	protected abstract void OnUpdate(float factor);
 }
 
@@ -64,7 +77,7 @@ public class TweenAlpha : UITweener
 	}
 
 	// the alpha of the widget on this GameObject (1 without one)
-	private float value
+	public float value
 	{
 		get { UIWidget widget = GetComponent<UIWidget>(); return widget != null ? widget.alpha : 1f; }
 		set { UIWidget widget = GetComponent<UIWidget>(); if (widget != null) widget.alpha = value; }

@@ -6,7 +6,6 @@ namespace SELSALIO.Game.Common.Modal {
 	using SELSALIO.Common.Modal;
 	using SELSALIO.Chat;
 
-	using SELSALIO.Common.Debug;
 		
 	/// <summary>
 	/// LGVSlidingSubView
