@@ -19,4 +19,17 @@ public class GameGUI : MonoBehaviour
 			connectionLost.SetActive(true);
 		}
 	}
+
+	public RVBank bank;
+
+	// the bank screen over the lobby
+	public void ButtonBank()
+	{
+		bank.gameObject.SetActive(true);
+	}
+
+	public void ButtonLobbyBack()
+	{
+		bank.gameObject.SetActive(false);
+	}
 }

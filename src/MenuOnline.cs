@@ -14,4 +14,12 @@ public class MenuOnline : MonoBehaviour
 	{
 		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
 	}
+
+	public GameObject modal;
+
+	// the wait panel over the screens
+	public void ShowModal(bool state)
+	{
+		modal.SetActive(state);
+	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using LG.Bank;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using System.Collections.Generic;

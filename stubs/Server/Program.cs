@@ -19,6 +19,7 @@ static class Program
 		Chat.Register(Net.Commands);
 		Web.Register(Net.Routes);
 		News.Register(Net.Routes);
+		Bank.Register(Net.Commands, Net.Routes);
 
 		Net.Run(Port);
 		return 0;

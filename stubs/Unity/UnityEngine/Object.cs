@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Object, GameObject, Component and Transform: a real in-memory hierarchy (names,
 // parent/children, active flags, components), Destroy (at the end of the frame, as Unity does) and Instantiate
 // (a copy of the GameObject hierarchy; each component is a shallow MemberwiseClone whose references to objects of
-// the copied hierarchy are pointed at their copies). A destroyed Object compares equal to null and converts to false.
+// the copied hierarchy are pointed at their copies; a UnityEvent starts empty, as listeners added at run time are not
+// copied). A destroyed Object compares equal to null and converts to false.
 // The frame loop and the message calls live in UnityHost.cs.
 using System;
 using System.Collections;
@@ -227,6 +228,8 @@ namespace UnityEngine
 						if (map.TryGetValue(o, out Object n))
 							f.SetValue(c, n);
 					}
+					else if (v is Events.UnityEvent)
+						f.SetValue(c, Activator.CreateInstance(v.GetType()));
 					else if (v is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
 					{
 						Array copy = (Array)a.Clone();
@@ -614,6 +617,15 @@ namespace UnityEngine
 				return;
 			m_parent.m_children.Remove(this);
 			m_parent.m_children.Add(this);
+		}
+
+		// Moves this transform to the place index among its parent's children.
+		public void SetSiblingIndex(int index)
+		{
+			if ((object)m_parent == null)
+				return;
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Insert(Math.Clamp(index, 0, m_parent.m_children.Count), this);
 		}
 
 		public Vector3 localPosition

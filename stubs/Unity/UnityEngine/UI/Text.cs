@@ -4,5 +4,6 @@ namespace UnityEngine.UI
 	public class Text : MonoBehaviour
 	{
 		public string text { get; set; }
+		public Font font { get; set; }
 	}
 }

@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.UI.Button (uGUI): a component whose click runs its onClick listeners.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Button : MonoBehaviour
+	{
+		public class ButtonClickedEvent : UnityEvent
+		{
+		}
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+}
