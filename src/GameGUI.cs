@@ -28,4 +28,17 @@ public class GameGUI : MonoBehaviour
 
 	public static bool localGame;
 	public Mode currentMode;
+
+	public RVBank bank;
+
+	// the bank screen over the lobby
+	public void ButtonBank()
+	{
+		bank.gameObject.SetActive(true);
+	}
+
+	public void ButtonLobbyBack()
+	{
+		bank.gameObject.SetActive(false);
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (UnityAction, UnityEvent): a list of listeners that Invoke calls in order.
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent, a list of listeners that Invoke calls in turn.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -12,11 +12,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			m_listeners.Add(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			m_listeners.Clear();
 		}
 
 		public void Invoke()

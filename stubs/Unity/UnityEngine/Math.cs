@@ -126,21 +126,21 @@ namespace UnityEngine
 			return Euler(euler.x, euler.y, euler.z);
 		}
 
-		// Degrees in [0, 360), the inverse of Euler.
+		// Angles in degrees in [0, 360), for the Unity order (z, then x, then y).
 		public Vector3 eulerAngles
 		{
 			get
 			{
 				float ex = (float)Math.Asin(Math.Max(-1f, Math.Min(1f, 2f * (w * x - y * z))));
-				float ey = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
-				float ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
+				float ey = (float)Math.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
+				float ez = (float)Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
 				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
 			}
 		}
 
-		private static float Degrees(float rad)
+		private static float Degrees(float radians)
 		{
-			float d = rad * Mathf.Rad2Deg % 360f;
+			float d = radians * Mathf.Rad2Deg % 360f;
 			return d < 0f ? d + 360f : d;
 		}
 

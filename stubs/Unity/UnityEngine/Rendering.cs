@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's renderers and their assets (Renderer, MeshRenderer, Material, Sprite): they hold what is
-// set on them; nothing is drawn.
+// Stand-in for UnityEngine's renderers and their materials (Renderer, MeshRenderer, Material): they hold what is set on
+// them; nothing is drawn.
 namespace UnityEngine
 {
 	public class Material : Object
@@ -23,10 +23,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer
-	{
-	}
-
-	public class Sprite : Object
 	{
 	}
 }

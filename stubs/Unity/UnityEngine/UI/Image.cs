@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.UI's Image: it keeps its sprites.
+// Stand-in for UnityEngine.UI.Image (uGUI): a component showing a sprite.
 namespace UnityEngine.UI
 {
 	public class Image : MonoBehaviour
 	{
-		public Sprite sprite { get; set; }
-
 		public Sprite overrideSprite { get; set; }
 	}
 }
