@@ -3,7 +3,6 @@ using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Session;
-using SELSALIO.Common.Physics;
 using SELSALIO.Common.Navigator;
 
 public class LGSAppLoad : LGNavigatorScene {

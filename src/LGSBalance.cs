@@ -2,7 +2,6 @@ using UnityEngine;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Physics;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Session;
 using SELSALIO.Storage;

@@ -228,4 +228,16 @@ public class LGVObject : MonoBehaviour
 		onMoveEnd = null;
 		if (end != null) end(this);
 	}
+
+	// a view from its prefab, put in the parent widget at the parent's size
+	public static T viewLoad<T>(UIWidget parent, string prefab) where T : Component
+	{
+		GameObject child = NGUITools.AddChild(parent.gameObject, Resources.Load(LGApplication.getPathToPrefab(prefab)) as GameObject);
+
+		UIWidget widg = child.GetComponent<UIWidget>();
+		widg.width  = parent.width;
+		widg.height = parent.height;
+
+		return child.GetComponent<T>();
+	}
 }

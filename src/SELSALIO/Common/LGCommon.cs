@@ -122,5 +122,27 @@ namespace SELSALIO.Common
 		{
 			return (time / 60) + ":" + (time % 60).ToString("00");
 		}
+
+		// names of a profile's ids, from the localizator ("gender.g1", "country.c7", "language.l2")
+		public static string genderById(string id)
+		{
+			return LGApplication.app().localizator().text("gender.g" + id);
+		}
+
+		public static string countryById(string id)
+		{
+			return LGApplication.app().localizator().text("country.c" + id);
+		}
+
+		public static string languageById(string id)
+		{
+			return LGApplication.app().localizator().text("language.l" + id);
+		}
+
+		// month 1..12
+		public static string MonthById(string id)
+		{
+			return LGApplication.app().localizator().text("month.m" + id, CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(stringToInt(id)));
+		}
 	}
 }

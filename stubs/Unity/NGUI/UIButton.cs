@@ -31,6 +31,17 @@ public class EventDelegate
 		m_callback = callback;
 	}
 
+	// true when the list holds a delegate with a callback
+	public static bool IsValid(List<EventDelegate> list)
+	{
+		if (list == null)
+			return false;
+		foreach (EventDelegate d in list)
+			if (d.m_callback != null)
+				return true;
+		return false;
+	}
+
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null)

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's widgets (UIWidget, UISprite, UILabel, UITexture): components that hold their size, depth,
-// colour and alpha, a label's text and a texture's image. Nothing is drawn.
+// colour and alpha, a sprite's name, a label's text and a texture's image. Nothing is drawn.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -18,6 +18,7 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
+	public string spriteName;
 }
 
 public class UILabel : UIWidget

@@ -13,4 +13,9 @@ namespace UnityEngine
 	public sealed class ExecuteInEditMode : Attribute
 	{
 	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute
+	{
+	}
 }

@@ -672,6 +672,16 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
+		// The x axis of the transform in world space.
+		public Vector3 right
+		{
+			get
+			{
+				Quaternion q = rotation;
+				return new Vector3(1f - 2f * (q.y * q.y + q.z * q.z), 2f * (q.x * q.y + q.w * q.z), 2f * (q.x * q.z - q.w * q.y));
+			}
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return m_children.ToArray().GetEnumerator();

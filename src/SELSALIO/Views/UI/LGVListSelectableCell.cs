@@ -1,0 +1,7 @@
+using UnityEngine;
+using SELSALIO.Common;
+
+namespace SELSALIO.Views.UI {
+    public class LGVListSelectableCell : LGVObject {
+    }
+}
