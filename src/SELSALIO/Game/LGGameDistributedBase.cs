@@ -1,9 +1,6 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Commands;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Round;
-using SELSALIO.Game.Common.Turn;
 using SELSALIO.Models;
 using System.Collections.Generic;
 using System.Reflection;

@@ -14,7 +14,6 @@ using SELSALIO.Game.Common.Convention;
 
 using SELSALIO.Game.Common.Data;
 
-using SELSALIO.Game.Common.Deck;
 
 using SELSALIO.Models;
 

@@ -200,7 +200,7 @@ namespace SELSALIO.Game.Bura
 			} else if (data.name () == "Turn") {
 				string s = data.attrStr ("cards");
 				int player = data.attrInt ("player") + 1;
-				m_gameInfo = turnMake (s, player);
+				if (!turnMake (s, player)) return;
 				if (m_gameInfo) {
 					if (m_phase == m_convention.m_placeCount) {
 						m_gameInfo = endTurn ();
@@ -221,7 +221,7 @@ namespace SELSALIO.Game.Bura
 			} else if (data.name () == "Combo") {
 				string cards = data.attrStr ("cards");
 				int player = data.attrInt ("player") + 1;
-				m_gameInfo = comboMake (cards, player);
+				if (!comboMake (cards, player)) return;
 				if (m_gameInfo) {
 					saveRecoverData ();
 				}
@@ -252,6 +252,8 @@ namespace SELSALIO.Game.Bura
 						ud.attrAddInt ("place", p.m_id);
 						ud.attrAddInt ("misser", p.m_state == LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateMiss ? 1
 							: 0);
+						ud.attrAddInt ("score", p.m_scoreGame);
+						ud.attrAddInt ("points", p.m_scoreRound);
 						d.nodeAdd (ud);
 					}
 				}

@@ -36,7 +36,7 @@ public override bool shuffleCheck(SELSALIO.Common.LGData data)
   }
   
   for(int i=0; i<4; i++) {
-    ArrayList combo = m_model.isInCombo(hands[i].cards());
+    System.Collections.Generic.List<int> combo = m_model.isInCombo(hands[i].cards());
     if(combo != null) {/*next deal and shuffle*/return false;}
   }
   

@@ -6,7 +6,6 @@ using SELSALIO.Models;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Animation;
 using SELSALIO.Game.Common.Place;
 
 
@@ -19,7 +18,7 @@ public class LGMGame : LGMActiveObject
   public LGGameBase            m_adapterHelper;
   public ILGVGame              m_view;
   public LGMGameConvention     m_convention;
-  public ArrayList             m_places = new ArrayList();
+  public List<LGMGamePlace>    m_places = new List<LGMGamePlace>();
 public LGMGame()
 {
   m_guid = ++g_gameGuid;
@@ -831,7 +830,7 @@ public void turnTimeIsUpForPlace(LGMGamePlace place)
 
 public void gameTimeIsUpForPlace(LGMGamePlace place)
 {
-  place.turnTimeIsUpForPlace();
+  place.gameTimeIsUpForPlace();
   
   onGameTimeIsUpForPlace(place);
   

@@ -42,7 +42,7 @@ public class LGMBuraPlace : Common.Place.LGMGamePlace
 
     m_state               = isOccupy()?LGMGamePlaceState.LGMGamePlaceStateOccupy:
                               (canEnter()?LGMGamePlaceState.LGMGamePlaceStateEmptyJoin:
-                                LGMGamePlaceState.LGMGamePlaceStateEmptyNotJoin);  
+                                LGMGamePlaceState.LGMGamePlaceStateEmpty);  
 
     m_scoreGame           = 0;
     m_scoreRound          = 0;

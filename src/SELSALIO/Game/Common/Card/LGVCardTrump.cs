@@ -6,12 +6,12 @@ namespace SELSALIO.Game.Common.Card
 	using SELSALIO.Common;
 	using SELSALIO.Common.Events;
 	
-	public class LGVCardTrump : LGVCard
+	public class LGVCardTrump : LGVCard, ILGVCardTrump
 	{
 		private UIWidget m_templateCard;
 		private UIWidget m_templateSuit;
-		public bool m_showSuit;
-		public bool m_showCard;
+		public bool m_showSuit { get; set; }
+		public bool m_showCard { get; set; }
 		
 		public LGVCardTrump() : base()
 		{
