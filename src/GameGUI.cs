@@ -19,4 +19,26 @@ public class GameGUI : MonoBehaviour
 			connectionLost.SetActive(true);
 		}
 	}
+
+	public enum Mode
+	{
+		EASY,
+		HARD
+	}
+
+	public static bool localGame;
+	public Mode currentMode;
+
+	public RVBank bank;
+
+	// the bank screen over the lobby
+	public void ButtonBank()
+	{
+		bank.gameObject.SetActive(true);
+	}
+
+	public void ButtonLobbyBack()
+	{
+		bank.gameObject.SetActive(false);
+	}
 }

@@ -61,7 +61,11 @@ namespace UnityEngine
 		Clamp,
 	}
 
-	public class Texture2D : Object
+	public class Texture : Object
+	{
+	}
+
+	public class Texture2D : Texture
 	{
 		private int m_width;
 		private int m_height;
@@ -255,7 +259,7 @@ namespace UnityEngine
 	}
 
 	// Only the URL escaping of Unity's WWW: form style (space as '+', UTF-8 %XX), and its inverse.
-	public static class WWW
+	public partial class WWW
 	{
 		public static string EscapeURL(string s)
 		{
