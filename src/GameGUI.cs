@@ -19,4 +19,7 @@ public class GameGUI : MonoBehaviour
 			connectionLost.SetActive(true);
 		}
 	}
+
+	public UnityEngine.UI.Text tickets;
+	public ParticleSystem ticketsAnim;
 }

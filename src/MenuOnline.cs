@@ -14,4 +14,20 @@ public class MenuOnline : MonoBehaviour
 	{
 		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
 	}
+
+	public GameObject modal;
+	public GameObject modalCancel;
+
+	// the wait panel over the screen, with or without its cancel button
+	public void ShowModal(bool state, bool cancel = true)
+	{
+		if (modal != null)
+		{
+			modal.SetActive(state);
+		}
+		if (modalCancel != null)
+		{
+			modalCancel.SetActive(state && cancel);
+		}
+	}
 }

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using UnityEngine.UI;
-using UnityEngine.Networking;
-using LBO;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
 using System;
@@ -205,11 +203,12 @@ public class RVTournament : MonoBehaviour
 		}
 
 		CreateCell();
+		GetTickets();
 	}
 
 	private string GetPointsInfo(string points_id)
 	{
-		if(pointsInfo.ContainsKey(points_id))
+		if(pointsInfo != null && pointsInfo.ContainsKey(points_id))
 		{
 			return pointsInfo[points_id];
 		}
@@ -503,6 +502,7 @@ public class RVTournament : MonoBehaviour
 		Debug.Log(param.toPrettyString());
 
 		ticketPanel.SetMode(0);
+		tickets.Remove(selectedTournament.id);
 
 		TournamentTable tTable = tournamentTables[selectedTournament.id];
 

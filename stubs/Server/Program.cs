@@ -18,6 +18,7 @@ static class Program
 		Contacts.Register(Net.Commands);
 		Web.Register(Net.Routes);
 		News.Register(Net.Routes);
+		Tournament.Register(Net.Routes);
 
 		Net.Run(Port);
 		return 0;

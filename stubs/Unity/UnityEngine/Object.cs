@@ -348,6 +348,15 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The first component whose class has the name.
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_components)
+				if (c.GetType().Name == type)
+					return c;
+			return null;
+		}
+
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -638,6 +647,17 @@ namespace UnityEngine
 		{
 			get { return m_localRotation; }
 			set { m_localRotation = value; }
+		}
+
+		// Degrees; set in Unity's order (z, then x, then y).
+		public Vector3 localEulerAngles
+		{
+			get { return m_localRotation.eulerAngles; }
+			set
+			{
+				m_localRotation = Quaternion.AngleAxis(value.y, new Vector3(0f, 1f, 0f))
+					* Quaternion.AngleAxis(value.x, new Vector3(1f, 0f, 0f)) * Quaternion.AngleAxis(value.z, Vector3.forward);
+			}
 		}
 
 		public Quaternion rotation
