@@ -52,7 +52,7 @@ static class Tournament
 	static readonly HashSet<int> s_gifted = new();
 	static readonly Dictionary<int, Order> s_orders = new();
 	static XElement s_gift;
-	static int s_lastTicket, s_lastOrder, s_lastTable = 1000;
+	static int s_lastTicket = 70000, s_lastOrder, s_lastTable = 1000;
 
 	public static void Register(Dictionary<string, Func<HttpReq, HttpReply>> t)
 	{

@@ -188,7 +188,7 @@ namespace UnityEngine
 			go.m_transform.m_localScale = src.m_transform.m_localScale;
 			foreach (Component c in src.m_components)
 			{
-				if (c is Transform)
+				if (ReferenceEquals(c, src.m_transform))
 					continue;
 				Component copy = (Component)c.MemberwiseClone();
 				copy.m_gameObject = go;
