@@ -113,12 +113,12 @@ public class LGTournament : MonoBehaviour
         var srq = (LGSessionRequest)(e.m_data);
         var cmd = srq.cmd();
         Debug.Log(cmd.toPrettyString());
-        int tournamentId = cmd.attrInt("order.tournament");
+        tournamentId = cmd.attrInt("order.tournament");
         if (tournamentId == 0)
         {
             return;
         }
-        int orderId = cmd.attrInt("order.id");
+        orderId = cmd.attrInt("order.id");
         string handle = cmd.attrStr("order.table.handle");
         int room = cmd.attrInt("order.table.room");
         int tableId = cmd.attrInt("order.table.id");
@@ -506,7 +506,7 @@ public class LGTournament : MonoBehaviour
                 var us = p.node(j);
                 int userId = us.attrInt("id");
                 Debug.Log(j + " j - " + userId);
-                if (userId != orderId)
+                if (userId != LGApplication.app().storage().me().m_id)
                 {
                     continue;
                 }
