@@ -22,4 +22,25 @@ public class GameGUI : MonoBehaviour
 
 	public UnityEngine.UI.Text tickets;
 	public ParticleSystem ticketsAnim;
+	public enum Mode
+	{
+		EASY,
+		HARD
+	}
+
+	public static bool localGame;
+	public Mode currentMode;
+
+	public RVBank bank;
+
+	// the bank screen over the lobby
+	public void ButtonBank()
+	{
+		bank.gameObject.SetActive(true);
+	}
+
+	public void ButtonLobbyBack()
+	{
+		bank.gameObject.SetActive(false);
+	}
 }

@@ -16,18 +16,16 @@ public class MenuOnline : MonoBehaviour
 	}
 
 	public GameObject modal;
-	public GameObject modalCancel;
 
-	// the wait panel over the screen, with or without its cancel button
-	public void ShowModal(bool state, bool cancel = true)
+	// the wait panel over the screens
+	public void ShowModal(bool state)
 	{
-		if (modal != null)
-		{
-			modal.SetActive(state);
-		}
-		if (modalCancel != null)
-		{
-			modalCancel.SetActive(state && cancel);
-		}
+		modal.SetActive(state);
+	}
+
+	// the wait panel, at once when not animated
+	public void ShowModal(bool state, bool animated)
+	{
+		ShowModal(state);
 	}
 }

@@ -16,9 +16,11 @@ static class Program
 
 		Session.Register(Net.Commands);
 		Contacts.Register(Net.Commands);
+		Chat.Register(Net.Commands);
 		Web.Register(Net.Routes);
 		News.Register(Net.Routes);
 		Tournament.Register(Net.Routes);
+		Bank.Register(Net.Commands, Net.Routes);
 
 		Net.Run(Port);
 		return 0;

@@ -53,6 +53,7 @@ public class TournamentTests
 	public void ListArrivesTicketIsBoughtRefundedAndWantsPoints()
 	{
 		Host.Start("tour-list");
+		MenuOnline.instance.modal = new GameObject("Modal");
 		GameObject screen = new GameObject("Tournaments");
 		screen.SetActive(false);
 		RVTournament rv = screen.AddComponent<RVTournament>();
@@ -131,6 +132,7 @@ public class TournamentTests
 	public void WeeklyTournamentIsJoinedAndLeftWithTheTicketHeld()
 	{
 		Host.Start("tour-week");
+		MenuOnline.instance.modal = new GameObject("Modal");
 		GameGUI.instance.tickets = Add<Text>("Tickets");
 		GameGUI.instance.ticketsAnim = new GameObject("TicketsAnim").AddComponent<ParticleSystem>();
 		GameObject screen = new GameObject("Weekly");

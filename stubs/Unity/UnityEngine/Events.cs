@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (UnityAction, UnityEvent): a list of listeners that Invoke calls in order.
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent, a list of listeners that Invoke calls in turn.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Button: its onClick listeners run when the host invokes them; interactable is kept.
+// Stand-in for UnityEngine.UI.Button (uGUI): a component whose click runs its onClick listeners; interactable is kept.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
