@@ -20,6 +20,8 @@ public class GameGUI : MonoBehaviour
 		}
 	}
 
+	public UnityEngine.UI.Text tickets;
+	public ParticleSystem ticketsAnim;
 	public enum Mode
 	{
 		EASY,

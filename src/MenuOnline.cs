@@ -22,4 +22,10 @@ public class MenuOnline : MonoBehaviour
 	{
 		modal.SetActive(state);
 	}
+
+	// the wait panel, at once when not animated
+	public void ShowModal(bool state, bool animated)
+	{
+		ShowModal(state);
+	}
 }

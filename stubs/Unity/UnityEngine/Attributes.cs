@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's inspector and editor attributes (HideInInspector, ExecuteInEditMode): markers only, as
-// there is no inspector or editor here.
+// Stand-in for UnityEngine's inspector and editor attributes (HideInInspector, ExecuteInEditMode, SerializeField,
+// Header): markers only, as there is no inspector or editor here.
 using System;
 
 namespace UnityEngine
@@ -17,5 +17,16 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute
 	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class HeaderAttribute : Attribute
+	{
+		public readonly string header;
+
+		public HeaderAttribute(string header)
+		{
+			this.header = header;
+		}
 	}
 }

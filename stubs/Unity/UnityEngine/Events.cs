@@ -14,6 +14,11 @@ namespace UnityEngine.Events
 			m_listeners.Add(call);
 		}
 
+		public void RemoveAllListeners()
+		{
+			m_listeners.Clear();
+		}
+
 		public void Invoke()
 		{
 			foreach (UnityAction call in m_listeners.ToArray())
