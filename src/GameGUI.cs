@@ -19,4 +19,8 @@ public class GameGUI : MonoBehaviour
 			connectionLost.SetActive(true);
 		}
 	}
+
+	public static bool offline = false;
+
+	public RVBank bank;
 }

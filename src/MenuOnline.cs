@@ -14,4 +14,16 @@ public class MenuOnline : MonoBehaviour
 	{
 		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
 	}
+
+	public GameObject guiCamera;
+	public GameObject mainMenu;
+	public GameObject modal;
+	public GameObject modalClose;
+
+	// the wait panel over the screens; close: with its close button
+	public void ShowModal(bool state, bool close)
+	{
+		modal.SetActive(state);
+		modalClose.SetActive(close);
+	}
 }

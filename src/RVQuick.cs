@@ -278,7 +278,7 @@ public class RVQuick : MonoBehaviour {
 	
 	
 	private void OnDisable () {
-		LGApplication.app().manager().eventUnsignAll();
+		LGApplication.app().manager().eventUnsignAll(this);
 	}
 	
 	private void OnDestroy () {

@@ -180,6 +180,9 @@ public class RVQuickCollection : MonoBehaviour {
 				}
 
 			}
+			sortedTables.Sort((LGMTable x, LGMTable y) => {
+				return y.m_bet.CompareTo(x.m_bet);
+			});
 			fullOnes.Sort((LGMTable x, LGMTable y) => {
 				return x.m_bet.CompareTo(y.m_bet);
 			});
@@ -219,17 +222,17 @@ public class RVQuickCollection : MonoBehaviour {
 			return x.m_bet.CompareTo(y.m_bet);
 		});
 		sortedTables.Reverse();
-		int recIndex = 0;
+		int recIndex = 1;
 
 		// узнаем как выглядит баланс игрока: норма/выше/ниже
 		float propBets = LGApplication.app().session().balance() * 0.005f;
-		for(int i = 1; i < sortedTables.Count - 1 && i < bets.Length - 1; i++) {
-			if (propBets > bets[i] && propBets < bets[i+1]) {
-				int middle = (bets[i] + bets[i+1]) / 2;
+		for(int i = 1; i < sortedTables.Count - 1; i++) {
+			if (propBets < sortedTables[i].m_bet && propBets > sortedTables[i+1].m_bet) {
+				int middle = (sortedTables[i].m_bet + sortedTables[i+1].m_bet) / 2;
 				if (propBets > middle) {
-					recIndex = i+1;
-				} else {
 					recIndex = i;
+				} else {
+					recIndex = i+1;
 				}
 				break;
 			}
@@ -241,8 +244,8 @@ public class RVQuickCollection : MonoBehaviour {
 		}
 		// сортируем снизу от рекомендованной ставки
 		int secRecIndex = 0;
-		for(int i = 2; i < sortedTables.Count - 1 && i < bets.Length; i++) {
-			if (bets[i] < propBets) {
+		for(int i = 2; i < sortedTables.Count; i++) {
+			if (sortedTables[i].m_bet < propBets) {
 				if (i == 2 + secRecIndex) {
 					secRecIndex++;
 				} else {
@@ -257,8 +260,8 @@ public class RVQuickCollection : MonoBehaviour {
 		// сортируем сверху от рекомендованной ставки
 		int prevLocalSortedTablesIndex = secRecIndex;
 		secRecIndex = 0;
-		for(int i = 2 + prevLocalSortedTablesIndex; i < sortedTables.Count - 1 && i < bets.Length; i++) {
-			if (bets[i] > propBets) {
+		for(int i = 2 + prevLocalSortedTablesIndex; i < sortedTables.Count; i++) {
+			if (sortedTables[i].m_bet > propBets) {
 				if (i == 2 + prevLocalSortedTablesIndex + secRecIndex) {
 					secRecIndex++;
 				} else {
@@ -281,8 +284,8 @@ public class RVQuickCollection : MonoBehaviour {
 		List<LGMTable> tables = filter (m_room.m_tables);
 		tables = sortPresentationModel (tables);
 		int pageCount = (int)Mathf.Ceil (tables.Count * 1f / 6f);
-		if (currentPage > pageCount) {
-			currentPage = pageCount;
+		if (currentPage >= pageCount) {
+			currentPage = Mathf.Max(pageCount - 1, 0);
 		}
 		
 		removeAllTables ();
@@ -390,10 +393,10 @@ public class RVQuickCollection : MonoBehaviour {
 				return i;
 			}
 			
-			LGVQuickTableCell cell = places[i].GetComponentInChildren<LGVQuickTableCell>();
+			OnlineTable cell = places[i].GetComponentInChildren<OnlineTable>();
 			 
 			//overlapped
-			if (cell.state == LGVQuickTableCell.LGVQuickTableCellState.Destroyed) {
+			if (cell.deleted) {
 				return i;
 			}
 		}

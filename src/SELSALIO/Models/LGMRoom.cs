@@ -133,8 +133,6 @@ namespace SELSALIO.Models
       int id = table.attrInt("id");
       string desc = table.attrStr("desc");
       string[] dd = desc.Split(new[] { ';' });
-      bool playing = LGCommon.stringToBool(dd[9]);
-      if (playing) { return null; }
       LGMTable tab = null;
       if (!m_tables.TryGetValue(id, out tab))
       {

@@ -390,6 +390,15 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		// The first active GameObject with the tag.
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in UnityHost.SceneObjects())
+				if (go.m_tag == tag && go.activeInHierarchy)
+					return go;
+			return null;
+		}
+
 		// Finds an active GameObject by name, or by path "a/b/c" ("/a/b": a is a root object).
 		public static GameObject Find(string name)
 		{
@@ -638,6 +647,17 @@ namespace UnityEngine
 		{
 			get { return m_localRotation; }
 			set { m_localRotation = value; }
+		}
+
+		// Degrees; set in Unity's order (z, then x, then y).
+		public Vector3 localEulerAngles
+		{
+			get { return m_localRotation.eulerAngles; }
+			set
+			{
+				m_localRotation = Quaternion.AngleAxis(value.y, new Vector3(0f, 1f, 0f))
+					* Quaternion.AngleAxis(value.x, new Vector3(1f, 0f, 0f)) * Quaternion.AngleAxis(value.z, Vector3.forward);
+			}
 		}
 
 		public Quaternion rotation

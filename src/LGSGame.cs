@@ -1,0 +1,6 @@
+using SELSALIO.Models;
+
+public class LGSGame
+{
+	public static LGMTable table;
+}
