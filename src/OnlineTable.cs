@@ -90,7 +90,6 @@ public class OnlineTable : MonoBehaviour {
 
     public void update(LGMTable table)
     {
-        if (isRunning) return;
         if (DrumBlur.instance.isRotate)
             return;
         setTableParam(table);
@@ -103,7 +102,7 @@ public class OnlineTable : MonoBehaviour {
         if (table == null)
             return;
         
-        shine.Play("TableShine");
+        if (!isRunning) shine.Play("TableShine");
         
         // Setup player info.
         if (highlight.position == this.transform.position)

@@ -16,6 +16,7 @@ static class Program
 
 		Session.Register(Net.Commands);
 		Contacts.Register(Net.Commands);
+		Lobby.Register(Net.Commands);
 		Web.Register(Net.Routes);
 		News.Register(Net.Routes);
 

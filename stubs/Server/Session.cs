@@ -80,6 +80,7 @@ static class Session
 		var u = c.User;
 		if (u == null) return;
 		c.User = null;
+		Lobby.Detach(c, u);
 		if (!Connections(u).Any()) Contacts.GoOffline(u);
 	}
 

@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine's RectTransform: the rectangle's size as a component of its own (the GameObject's
-// hierarchy stays on its Transform).
+// Stand-in for UnityEngine's RectTransform: the size of a uGUI rectangle, kept as a component of its own (the
+// GameObject's place in the hierarchy stays on its Transform).
 namespace UnityEngine
 {
-	public sealed class RectTransform : Transform
+	public sealed class RectTransform : Component
 	{
 		public Vector2 sizeDelta { get; set; }
 	}

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+
+using SELSALIO.Models;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LobbyTests
+{
+	// another user on a socket of its own, speaking the pack protocol as the client does
+	sealed class Raw : IDisposable
+	{
+		private readonly TcpClient m_tcp = new TcpClient("127.0.0.1", Host.port);
+		private readonly List<byte> m_in = new List<byte>();
+		private int m_id;
+
+		public Raw(string vendor)
+		{
+			Send("/session/open", new XElement("user", new XAttribute("guest", 1), new XAttribute("vendor", vendor)));
+		}
+
+		// the reply's msg_stc
+		public XElement Send(string path, params XElement[] items)
+		{
+			int id = ++m_id;
+			string pack = new XElement("pack", new XElement("cmd_cts", new XAttribute("id", id), new XAttribute("path", path), items)).ToString();
+			m_tcp.GetStream().Write(Encoding.UTF8.GetBytes(pack + "\0"));
+			while (true)
+			{
+				int end;
+				while ((end = m_in.IndexOf(0)) < 0)
+				{
+					byte[] b = new byte[4096];
+					int n = m_tcp.GetStream().Read(b, 0, b.Length);
+					Assert.True(n > 0, "socket open");
+					m_in.AddRange(b.Take(n));
+				}
+				XElement reply = XElement.Parse(Encoding.UTF8.GetString(m_in.Take(end).ToArray())).Element("msg_stc");
+				m_in.RemoveRange(0, end + 1);
+				if (reply != null && (int)reply.Attribute("id") == id)
+				{
+					return reply;
+				}
+			}
+		}
+
+		// a table of its own in /bkozel2/1, seated at place 1 when sit
+		public Raw Make(int places, int bet, bool secret = false, bool sit = false)
+		{
+			Send("/bkozel2/1/0/client_ready");
+			Send("/bkozel2/1/0/apply_convention", new XElement("convention", new XAttribute("places", places),
+				new XAttribute("bet", bet), new XAttribute("chpr", bet), new XAttribute("chcn", 1), new XAttribute("ttm", 20),
+				new XAttribute("rtm", 60), new XAttribute("private", secret ? 1 : 0), new XAttribute("maxscore", 2)));
+			if (sit)
+			{
+				Send("/bkozel2/1/0/waiter_to_player", new XElement("place", new XAttribute("pid", 1)));
+			}
+			return this;
+		}
+
+		public void Dispose()
+		{
+			m_tcp.Close();
+		}
+	}
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform);
+		return go.AddComponent<T>();
+	}
+
+	static GameObject Add(GameObject parent, string name)
+	{
+		return Add<Transform>(parent, name).gameObject;
+	}
+
+	// the room screen as the scene has it: the lobby object with its table places, filter labels and drum
+	static RVQuickCollection Lobby(string device)
+	{
+		Host.Start(device);
+		MenuOnline menu = MenuOnline.instance;
+		menu.guiCamera = new GameObject("GUI Camera");
+		menu.mainMenu = new GameObject("MainMenu");
+		menu.modal = new GameObject("Modal");
+		menu.modalClose = Add(menu.modal, "Close");
+
+		GameObject cell = new GameObject("TableCell");
+		cell.AddComponent<RectTransform>();
+		OnlineTable table = cell.AddComponent<OnlineTable>();
+		table.shine = cell.AddComponent<Animator>();
+		table.tCash = Add<Text>(cell, "Cash");
+		table.tPoints = Add<Text>(cell, "Points");
+		table.deleteIcon = Add(cell, "Delete");
+		table.iLock = Add(cell, "Lock");
+		table.players = Enumerable.Range(0, 4).Select(i => Add<Toggle>(cell, "Player" + i)).ToArray();
+		UnityHost.RegisterResource("Prefab/Revolver/TableCell", cell);
+
+		GameObject lobby = new GameObject("Lobby");
+		lobby.SetActive(false);
+		GameLobby gameLobby = lobby.AddComponent<GameLobby>();
+		gameLobby.buttonJoin = Add(lobby, "Join");
+		gameLobby.filters = Enumerable.Range(0, 3).Select(i => Add<Text>(lobby, "Filter" + i)).ToArray();
+		RVQuickCollection collection = lobby.AddComponent<RVQuickCollection>();
+		collection.tablePrefab = cell;
+		collection.highlight = Add(lobby, "Highlight");
+		collection.places = Enumerable.Range(0, 6).Select(i => Add(lobby, "Place" + i).transform).ToArray();
+		DrumBlur drum = lobby.AddComponent<DrumBlur>();
+		drum.collection = collection;
+		drum.upArrow = Add(lobby, "Up");
+		drum.downArrow = Add(lobby, "Down");
+		drum.blur = Add(lobby, "Blur");
+		lobby.AddComponent<AnimationController>().users = new Text[0];
+		lobby.AddComponent<RVQuick>();
+		lobby.SetActive(true);
+		Assert.True(Host.Run(() => !menu.modal.activeSelf), "room entered");
+		return collection;
+	}
+
+	static int[] Bets(List<LGMTable> tables)
+	{
+		return tables.Select(t => t.m_bet / 100).ToArray();
+	}
+
+	[Fact]
+	public void RoomShowsItsTablesSixAPageByBetFilteredByPlacesAndBet()
+	{
+		int[][] made = { new[] { 2, 1000 }, new[] { 3, 2500 }, new[] { 2, 2500 }, new[] { 4, 10000 }, new[] { 2, 1000 },
+			new[] { 3, 1000 }, new[] { 2, 20000 } };
+		Host.StartServer();
+		List<Raw> others = made.Select((m, i) => new Raw("lobby-pages-" + i).Make(m[0], m[1])).ToList();
+		others.Add(new Raw("lobby-pages-secret").Make(2, 2500, true));
+		try
+		{
+			RVQuickCollection collection = Lobby("lobby-pages");
+
+			Assert.True(Host.Run(() => collection.m_tables.Count == 6));
+			Assert.Equal(new[] { 200, 100, 25, 25, 25, 10 }, Bets(collection.m_tables));
+			Assert.Equal(new[] { 10, 10 }, Bets(collection.m_tablesAfter));
+			Assert.All(collection.places, p => Assert.NotNull(p.GetComponentInChildren<OnlineTable>()));
+			Assert.True(DrumBlur.instance.upArrow.activeSelf);
+
+			DrumBlur.instance.ButtonUp();
+			Assert.True(Host.Run(() => collection.m_tables.Count == 2 && collection.places.Count(p => p.childCount > 0) == 2));
+			Assert.Equal(6, collection.m_tablesBefore.Count);
+			Assert.False(DrumBlur.instance.upArrow.activeSelf);
+			Assert.True(DrumBlur.instance.downArrow.activeSelf);
+
+			// two places: five tables, one page, the private one too
+			collection.changeFilter(0);
+			Assert.Equal(5, collection.m_tables.Count);
+			Assert.All(collection.m_tables, t => Assert.Equal(2, t.m_places.Count));
+			Assert.Contains(collection.m_tables, t => t.m_private);
+			collection.changeFilter(2);
+			collection.changeFilter(2);
+			Assert.Equal(new[] { 25, 25 }, Bets(collection.m_tables));
+			Assert.Equal("25", GameLobby.instance.filters[2].text);
+
+			// the filters are kept for the next visit of the room
+			collection.gameObject.SetActive(false);
+			collection.gameObject.SetActive(true);
+			Assert.True(Host.Run(() => collection.m_tables.Count == 2));
+			Assert.Equal(new[] { 1, 0, 2 }, collection.m_filters.Select(f => f.m_currentStateOfTheContent));
+		}
+		finally
+		{
+			others.ForEach(o => o.Dispose());
+		}
+	}
+
+	[Fact]
+	public void RoomFollowsTheTableAnotherUserMakesAndOthersJoinAndLeave()
+	{
+		RVQuickCollection collection = Lobby("lobby-live");
+		Assert.Empty(collection.m_tables);
+
+		using (Raw maker = new Raw("lobby-live-maker"))
+		{
+			maker.Make(2, 5000, sit: true);
+			Assert.True(Host.Run(() => collection.m_tables.Count == 1));
+			LGMTable table = collection.m_tables[0];
+			OnlineTable cell = collection.places[0].GetComponentInChildren<OnlineTable>();
+			Assert.Equal("50", cell.tCash.text);
+			Assert.Equal("2", cell.tPoints.text);
+
+			using (Raw joiner = new Raw("lobby-live-joiner"))
+			{
+				joiner.Send(table.m_path + "/client_ready");
+				XElement seat = joiner.Send(table.m_path + "/waiter_to_player", new XElement("place", new XAttribute("pid", -1)));
+				Assert.Equal("0", (string)seat.Attribute("error"));
+				Assert.True(Host.Run(() => cell.players[1].isOn));
+				Assert.Equal(0, table.m_placeFree);
+			}
+			Assert.True(Host.Run(() => !cell.players[1].isOn));
+			Assert.Equal(1, table.m_placeFree);
+		}
+		Assert.True(Host.Run(() => collection.m_tables.Count == 0 && collection.places[0].childCount == 0));
+	}
+}
