@@ -98,7 +98,9 @@ public class LobbyTests
 		table.tCash = Add<Text>(cell, "Cash");
 		table.tPoints = Add<Text>(cell, "Points");
 		table.deleteIcon = Add(cell, "Delete");
+		table.deleteIcon.SetActive(false);
 		table.iLock = Add(cell, "Lock");
+		table.iLock.SetActive(false);
 		table.players = Enumerable.Range(0, 4).Select(i => Add<Toggle>(cell, "Player" + i)).ToArray();
 		UnityHost.RegisterResource("Prefab/Revolver/TableCell", cell);
 
@@ -111,6 +113,10 @@ public class LobbyTests
 		collection.tablePrefab = cell;
 		collection.highlight = Add(lobby, "Highlight");
 		collection.places = Enumerable.Range(0, 6).Select(i => Add(lobby, "Place" + i).transform).ToArray();
+		for (int i = 0; i < 6; i++)
+		{
+			collection.places[i].localPosition = new Vector3(i * 100, 0, 0);
+		}
 		DrumBlur drum = lobby.AddComponent<DrumBlur>();
 		drum.collection = collection;
 		drum.upArrow = Add(lobby, "Up");
@@ -154,7 +160,7 @@ public class LobbyTests
 
 			// two places: five tables, one page, the private one too
 			collection.changeFilter(0);
-			Assert.Equal(5, collection.m_tables.Count);
+			Assert.Equal(new[] { 200, 25, 25, 10, 10 }, Bets(collection.m_tables));
 			Assert.All(collection.m_tables, t => Assert.Equal(2, t.m_places.Count));
 			Assert.Contains(collection.m_tables, t => t.m_private);
 			collection.changeFilter(2);
@@ -201,5 +207,30 @@ public class LobbyTests
 			Assert.Equal(1, table.m_placeFree);
 		}
 		Assert.True(Host.Run(() => collection.m_tables.Count == 0 && collection.places[0].childCount == 0));
+	}
+
+	[Fact]
+	public void ChosenTableThatGoesStaysMarkedTillAnotherIsChosen()
+	{
+		RVQuickCollection collection = Lobby("lobby-chosen");
+		using (Raw other = new Raw("lobby-chosen-other").Make(3, 1000))
+		{
+			Raw maker = new Raw("lobby-chosen-maker").Make(2, 2500);
+			Assert.True(Host.Run(() => collection.m_tables.Count == 2));
+			OnlineTable chosen = collection.places[0].GetComponentInChildren<OnlineTable>();
+			chosen.ButtonClick();
+			Assert.Equal(2500, GameLobby.instance.selectedTable.m_bet);
+			Assert.True(GameLobby.instance.buttonJoin.activeSelf);
+
+			maker.Dispose();
+			Assert.True(Host.Run(() => chosen.deleteIcon.activeSelf));
+			Assert.False(GameLobby.instance.buttonJoin.activeSelf);
+			Assert.Equal(2, collection.m_tables.Count);
+
+			collection.places[1].GetComponentInChildren<OnlineTable>().ButtonClick();
+			Assert.Equal(1000, GameLobby.instance.selectedTable.m_bet);
+			Assert.True(Host.Run(() => chosen == null));
+			Assert.Single(collection.m_tables);
+		}
 	}
 }
