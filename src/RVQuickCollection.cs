@@ -530,6 +530,7 @@ public class RVQuickCollection : MonoBehaviour {
 				return;
 			}
 			update ();
+			return;
 		}
 		
 		bool isPresentedInCollectionNow = (m_tables.Contains(modelTable) || m_tablesAfter.Contains(modelTable) || m_tablesBefore.Contains(modelTable));

@@ -152,8 +152,13 @@ public class LobbyTests
 			Assert.All(collection.places, p => Assert.NotNull(p.GetComponentInChildren<OnlineTable>()));
 			Assert.True(DrumBlur.instance.upArrow.activeSelf);
 
+			others.Add(new Raw("lobby-pages-late").Make(4, 2500));
+			Assert.True(Host.Run(() => collection.m_tables.Count(t => t.m_places.Count == 4) == 2));
+			Assert.Equal(new[] { 200, 100, 25, 25, 25, 25 }, Bets(collection.m_tables));
+			Assert.Equal(new[] { 10, 10, 10 }, Bets(collection.m_tablesAfter));
+
 			DrumBlur.instance.ButtonUp();
-			Assert.True(Host.Run(() => collection.m_tables.Count == 2 && collection.places.Count(p => p.childCount > 0) == 2));
+			Assert.True(Host.Run(() => collection.m_tables.Count == 3 && collection.places.Count(p => p.childCount > 0) == 3));
 			Assert.Equal(6, collection.m_tablesBefore.Count);
 			Assert.False(DrumBlur.instance.upArrow.activeSelf);
 			Assert.True(DrumBlur.instance.downArrow.activeSelf);
