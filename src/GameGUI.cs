@@ -20,7 +20,27 @@ public class GameGUI : MonoBehaviour
 		}
 	}
 
-	public static bool offline = false;
+	public enum Mode
+	{
+		EASY,
+		HARD
+	}
+
+	public static bool localGame;
+	public Mode currentMode;
 
 	public RVBank bank;
+
+	// the bank screen over the lobby
+	public void ButtonBank()
+	{
+		bank.gameObject.SetActive(true);
+	}
+
+	public void ButtonLobbyBack()
+	{
+		bank.gameObject.SetActive(false);
+	}
+
+	public static bool offline = false;
 }

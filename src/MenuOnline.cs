@@ -15,15 +15,22 @@ public class MenuOnline : MonoBehaviour
 		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
 	}
 
-	public GameObject guiCamera;
-	public GameObject mainMenu;
 	public GameObject modal;
-	public GameObject modalClose;
 
-	// the wait panel over the screens; close: with its close button
-	public void ShowModal(bool state, bool close)
+	// the wait panel over the screens
+	public void ShowModal(bool state)
 	{
 		modal.SetActive(state);
+	}
+
+	public GameObject guiCamera;
+	public GameObject mainMenu;
+	public GameObject modalClose;
+
+	// close: with its close button
+	public void ShowModal(bool state, bool close)
+	{
+		ShowModal(state);
 		modalClose.SetActive(close);
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Object, GameObject, Component and Transform: a real in-memory hierarchy (names,
 // parent/children, active flags, components), Destroy (at the end of the frame, as Unity does) and Instantiate
 // (a copy of the GameObject hierarchy; each component is a shallow MemberwiseClone whose references to objects of
-// the copied hierarchy are pointed at their copies). A destroyed Object compares equal to null and converts to false.
+// the copied hierarchy are pointed at their copies; a UnityEvent starts empty, as listeners added at run time are not
+// copied). A destroyed Object compares equal to null and converts to false.
 // The frame loop and the message calls live in UnityHost.cs.
 using System;
 using System.Collections;
@@ -227,6 +228,8 @@ namespace UnityEngine
 						if (map.TryGetValue(o, out Object n))
 							f.SetValue(c, n);
 					}
+					else if (v is Events.UnityEvent)
+						f.SetValue(c, Activator.CreateInstance(v.GetType()));
 					else if (v is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
 					{
 						Array copy = (Array)a.Clone();
@@ -390,15 +393,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// The first active GameObject with the tag.
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in UnityHost.SceneObjects())
-				if (go.m_tag == tag && go.activeInHierarchy)
-					return go;
-			return null;
-		}
-
 		// Finds an active GameObject by name, or by path "a/b/c" ("/a/b": a is a root object).
 		public static GameObject Find(string name)
 		{
@@ -426,7 +420,15 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Preorder list of go and its descendants (only those active in the hierarchy unless includeInactive).
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in UnityHost.SceneObjects())
+				if (go.m_tag == tag && go.activeInHierarchy)
+					return go;
+			return null;
+		}
+
+				// Preorder list of go and its descendants (only those active in the hierarchy unless includeInactive).
 		internal static List<GameObject> Subtree(GameObject go, bool includeInactive)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -625,6 +627,15 @@ namespace UnityEngine
 			m_parent.m_children.Add(this);
 		}
 
+		// Moves this transform to the place index among its parent's children.
+		public void SetSiblingIndex(int index)
+		{
+			if ((object)m_parent == null)
+				return;
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Insert(Math.Clamp(index, 0, m_parent.m_children.Count), this);
+		}
+
 		public Vector3 localPosition
 		{
 			get { return m_localPosition; }
@@ -664,6 +675,12 @@ namespace UnityEngine
 		{
 			get { return (object)m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public IEnumerator GetEnumerator()

@@ -1,8 +1,10 @@
-// Stand-in for UnityEngine.UI.Toggle (uGUI): a component holding its on/off state.
+// Stand-in for UnityEngine.UI's Toggle: it keeps its state.
 namespace UnityEngine.UI
 {
 	public class Toggle : MonoBehaviour
 	{
 		public bool isOn { get; set; }
+
+		public bool interactable { get; set; } = true;
 	}
 }
