@@ -37,7 +37,6 @@ class Table
 	public string State = "user_wait";			// game.state of the table node: user_wait, game_wait, round_wait, round_run
 
 	public string Path => "/" + Handle + "/" + Room + "/" + Id;
-	public string PathOf(int uid) => uid == Creator ? "/" + Handle + "/" + Room + "/0" : Path;
 	public bool Listed => Convention != null;
 	public List<int> Players => Places.Where(u => u != 0).Distinct().ToList();
 	public bool Has(int uid) => Places.Contains(uid) || Waiters.Contains(uid) || Watchers.Contains(uid);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
@@ -236,6 +237,32 @@ public class LobbyTests
 			Assert.Equal(1000, GameLobby.instance.selectedTable.m_bet);
 			Assert.True(Host.Run(() => chosen == null));
 			Assert.Single(collection.m_tables);
+		}
+	}
+
+	[Fact]
+	public void TableNearestTheBetAdvisedForTheBalanceComesSecond()
+	{
+		Host.StartServer();
+		int[] bets = { 20000, 10000, 2500, 2500, 2500, 1000, 1000 };
+		List<Raw> others = bets.Select((b, i) => new Raw("lobby-advice-" + i).Make(2, b)).ToList();
+		try
+		{
+			RVQuickCollection collection = Lobby("lobby-advice");
+			// half a percent of 12 000 points: 60, nearer 25 than 100
+			using (HttpClient http = new HttpClient())
+			{
+				string url = "http://127.0.0.1:" + Host.port + "/stand-in/balance?user=" + Host.app.session().id() + "&balance=1200000";
+				Assert.True(http.Send(new HttpRequestMessage(HttpMethod.Get, url)).IsSuccessStatusCode);
+			}
+			Assert.True(Host.Run(() => Host.app.session().balance() == 1200000));
+			collection.update();
+			Assert.Equal(new[] { 200, 25, 25, 25, 10, 10 }, Bets(collection.m_tables));
+			Assert.Equal(new[] { 100 }, Bets(collection.m_tablesAfter));
+		}
+		finally
+		{
+			others.ForEach(o => o.Dispose());
 		}
 	}
 }
