@@ -43,4 +43,6 @@ public class GameGUI : MonoBehaviour
 	{
 		bank.gameObject.SetActive(false);
 	}
+
+	public static bool offline = false;
 }

@@ -23,6 +23,9 @@ public class MenuOnline : MonoBehaviour
 		modal.SetActive(state);
 	}
 
+	public GameObject guiCamera;
+	public GameObject mainMenu;
+
 	// the wait panel, at once when not animated
 	public void ShowModal(bool state, bool animated)
 	{
