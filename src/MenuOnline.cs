@@ -14,4 +14,6 @@ public class MenuOnline : MonoBehaviour
 	{
 		Social.ReportProgress(id, 100.0, (bool success) => Debug.Log("Achievement " + id + (success ? " unlocked" : " not unlocked")));
 	}
+
+	public Sprite userSprite;
 }

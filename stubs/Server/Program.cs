@@ -1,5 +1,5 @@
 // The stand-in for the game server: entry point. Takes the port, fills the command and HTTP route tables
-// from each area (Session, Contacts, Web) and serves both protocols on 127.0.0.1:<port>.
+// from each area (Session, Contacts, Users, Awards, Web) and serves both protocols on 127.0.0.1:<port>.
 namespace StandIn;
 
 static class Program
@@ -17,6 +17,8 @@ static class Program
 		Session.Register(Net.Commands);
 		Contacts.Register(Net.Commands);
 		Chat.Register(Net.Commands);
+		Users.Register(Net.Commands);
+		Awards.Register(Net.Commands);
 		Web.Register(Net.Routes);
 		News.Register(Net.Routes);
 

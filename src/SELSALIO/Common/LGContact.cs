@@ -362,7 +362,7 @@ namespace SELSALIO.Common
 
                 if (message.m_type != LGContactMessage.typeUserAward() && message.m_type != LGContactMessage.typeUserGift())
                 {
-                    messages = m_historyUser[message.m_sender.m_id];
+                    m_historyUser.TryGetValue(message.m_sender.m_id, out messages);
                 }
             }
 
@@ -1218,7 +1218,7 @@ namespace SELSALIO.Common
                     m_historyUser[receiver.m_id] = new System.Collections.Generic.List<LGContactMessage>();
                 }
 
-                m_usersIgnore.Add(receiver.m_id, receiver);
+                m_usersIgnore[receiver.m_id] = receiver;
                 receiver.m_ignore = true;
 
                 ignoreSave();
@@ -1241,7 +1241,7 @@ namespace SELSALIO.Common
             {
                 LGMUser         owner         = m_user;
                 LGMUser         receiver      = message.m_receiver;
-                bool            was_ignored   = owner.isNobody();
+                bool            was_ignored   = receiver.isNobody();
 
                 m_usersIgnore.Remove(receiver.m_id);
 
@@ -1334,7 +1334,7 @@ namespace SELSALIO.Common
             int      uid   = resp.attrInt("contact.id");
             int      cuid  = uid;
             int      owner = resp.attrInt("contact.user");
-            string   message = WWW.EscapeURL(resp.attrStr("contact.message"));
+            string   message = WWW.UnEscapeURL(resp.attrStr("contact.message"));
             int      relation = relationInt(resp.attrStr("contact.type"));
 
             LGMUser c      = LGMUser.lgUser(uid);

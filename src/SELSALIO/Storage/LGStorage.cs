@@ -64,6 +64,7 @@ namespace SELSALIO.Storage
 			m_gifts			= new Hashtable();
 			m_photos		= new Hashtable();
 			m_finds			= new Hashtable();
+			m_userPhotos	= new Hashtable();
 			m_queuePriseList		= new ArrayList();
 			m_queueAwardList		= new ArrayList();
 			m_queueGiftList			= new ArrayList();
@@ -1072,6 +1073,7 @@ namespace SELSALIO.Storage
 
 			LGData msg = r.msg();
 			up = LGMUserPhoto.photoFromData(msg.node("photos.photo"));
+			m_userPhotos[index] = up;
 			up.m_user.photoAdd(up, false);
 			eventSend(up.eventInfoName(), up);
 		}
@@ -1389,7 +1391,7 @@ namespace SELSALIO.Storage
                 {
                     g = LGMGift.gift();
 					g.m_id = pd.attrInt("id");
-                    m_presents.Add(g.m_index, g);
+                    m_presents.Add(g.m_id, g);
                 }
 				gl.Add(g);
 				g.m_order = i;
