@@ -64,7 +64,6 @@ namespace SELSALIO.Storage
 			m_gifts			= new Hashtable();
 			m_photos		= new Hashtable();
 			m_finds			= new Hashtable();
-			m_userPhotos	= new Hashtable();
 			m_queuePriseList		= new ArrayList();
 			m_queueAwardList		= new ArrayList();
 			m_queueGiftList			= new ArrayList();
@@ -1073,7 +1072,6 @@ namespace SELSALIO.Storage
 
 			LGData msg = r.msg();
 			up = LGMUserPhoto.photoFromData(msg.node("photos.photo"));
-			m_userPhotos[index] = up;
 			up.m_user.photoAdd(up, false);
 			eventSend(up.eventInfoName(), up);
 		}
