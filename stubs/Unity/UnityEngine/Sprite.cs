@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Sprite: a rectangle of a texture, made by Sprite.Create.
+// Stand-in for UnityEngine's Sprite: an image asset, or a rectangle of a texture made by Sprite.Create.
 namespace UnityEngine
 {
 	public class Sprite : Object

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Image (uGUI): a component showing a sprite (overrideSprite over the sprite it has).
+// Stand-in for UnityEngine.UI.Image (uGUI): a component showing a sprite.
 namespace UnityEngine.UI
 {
 	public class Image : MonoBehaviour
