@@ -32,17 +32,12 @@ public class ContactTests
 		return events.Select(e => (LGContactMessage)e.m_data).Where(m => m.m_type == type).ToList();
 	}
 
-	// a message of the program's user, made as the profile screen makes it (LGVUserInfo)
-	static LGContactMessage message(int type, int uid, int relation = 0, string text = "")
+	// a message of the program's user, made and sent as the profile screen does (LGVUserInfo)
+	static void send(int type, int uid, int relation = 0, string text = "")
 	{
 		LGContactMessage m = LGContactMessage.message(type, LGMUser.lgUser(uid), text);
 		m.m_relation = relation;
-		return m;
-	}
-
-	static void send(int type, int uid, int relation = 0, string text = "")
-	{
-		Assert.True(contact.send(message(type, uid, relation, text)));
+		Assert.True(contact.send(m));
 	}
 
 	static XElement contactEl(RawUser from, int to, params XAttribute[] more)
