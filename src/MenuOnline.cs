@@ -31,4 +31,6 @@ public class MenuOnline : MonoBehaviour
 	{
 		ShowModal(state);
 	}
+
+	public Sprite userSprite;
 }

@@ -1389,7 +1389,7 @@ namespace SELSALIO.Storage
                 {
                     g = LGMGift.gift();
 					g.m_id = pd.attrInt("id");
-                    m_presents.Add(g.m_index, g);
+                    m_presents.Add(g.m_id, g);
                 }
 				gl.Add(g);
 				g.m_order = i;
