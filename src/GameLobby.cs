@@ -57,4 +57,6 @@ public class GameLobby : MonoBehaviour {
 		RVQuick.instance.lgsGame = new LGSGame();
 		LGSGame.table = selectedTable;
 	}
+
+	public GameObject tableRoom;
 }

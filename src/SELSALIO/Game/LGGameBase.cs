@@ -14,8 +14,8 @@ using UnityEngine;
 
 namespace SELSALIO.Game {
     public abstract class LGGameBase : LGObject {
-        private static int playerType = 1;
-        private static int watcherType = 2;
+        public static int JoinAsPlayer = 1;
+        public static int JoinAsLooker = 2;
 
         public LGAdapterStandard root {
             get { return this.m_root; }
@@ -351,7 +351,7 @@ namespace SELSALIO.Game {
             this.m_myId = LGApplication.app().session().id();
             this.m_myPlace = place.m_id;
             this.m_waiter = false;
-            this.m_joinType = LGGameBase.playerType;
+            this.m_joinType = LGGameBase.JoinAsPlayer;
 
             this.onParseTableData(data);
 
@@ -393,7 +393,7 @@ namespace SELSALIO.Game {
             this.m_myId = LGApplication.app().session().id();
             this.m_myPlace = 0;
             this.m_waiter = false;
-            this.m_joinType = LGGameBase.watcherType;
+            this.m_joinType = LGGameBase.JoinAsLooker;
 
             this.onParseTableData(data);
 

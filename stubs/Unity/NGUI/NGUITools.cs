@@ -1,5 +1,5 @@
 // Stand-in for NGUI's NGUITools helpers: AddChild (an instance of a prefab under a parent, at the parent's origin,
-// keeping the instance's "(Clone)" name) and Destroy.
+// keeping the instance's "(Clone)" name), AddWidget (a new child holding a widget of the given type) and Destroy.
 using UnityEngine;
 
 public static class NGUITools
@@ -11,6 +11,13 @@ public static class NGUITools
 		go.transform.localRotation = Quaternion.identity;
 		go.transform.localScale = Vector3.one;
 		return go;
+	}
+
+	public static T AddWidget<T>(GameObject go) where T : UIWidget
+	{
+		GameObject child = new GameObject(typeof(T).Name);
+		child.transform.SetParent(go.transform);
+		return child.AddComponent<T>();
 	}
 
 	public static void Destroy(Object obj)

@@ -1,6 +1,8 @@
 // Stand-in for NGUI's UIButton (sprite names per state, enabled flag; a click runs its onClick delegates) and
-// EventDelegate (a callback kept in lists such as onClick and a tween's onFinished).
+// EventDelegate (a callback kept in lists such as onClick and a tween's onFinished, or a target's method named by
+// a string, whatever its access).
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
@@ -29,6 +31,12 @@ public class EventDelegate
 	public EventDelegate(Callback callback)
 	{
 		m_callback = callback;
+	}
+
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		m_callback = () => method.Invoke(target, null);
 	}
 
 	// true when the list holds a delegate with a callback

@@ -1,7 +1,8 @@
 // Stand-in for NGUI's tweens (UITweener, TweenAlpha, TweenPosition, TweenScale, TweenRotation): Begin puts the
 // tween on the GameObject (or restarts the one there) from the current value; after `delay` seconds it moves the
 // value to its end over `duration` seconds, frame by frame, then stops and runs its onFinished delegates.
-// A duration of 0 sets the end value at once, without onFinished.
+// A duration of 0 sets the end value at once, without onFinished. While onFinished runs, UITweener.current is the
+// tween that finished.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,8 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public float duration;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
+
+	public static UITweener current;
 
 	private float m_beginTime;
 
@@ -47,7 +50,9 @@ public abstract class UITweener : MonoBehaviour
 		if (factor < 1f)
 			return;
 		enabled = false;
+		current = this;
 		EventDelegate.Execute(onFinished);
+		current = null;
 	}
 
 	// back to the start value; the tween plays again from there when enabled

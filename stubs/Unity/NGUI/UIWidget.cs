@@ -1,5 +1,6 @@
-// Stand-in for NGUI's widgets (UIWidget, UISprite, UILabel, UITexture): components that hold their size, depth,
-// colour and alpha, a sprite's name, a label's text and a texture's image. Nothing is drawn.
+// Stand-in for NGUI's widgets (UIWidget, UIBasicSprite, UISprite, UILabel, UITexture): components that hold their size,
+// depth, colour and alpha, a sprite's name, a label's text and a texture's image. Nothing is drawn and there are no
+// anchors, so UpdateAnchors and Update have nothing to do.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -14,9 +15,26 @@ public class UIWidget : MonoBehaviour
 		get { return color.a; }
 		set { color.a = value; }
 	}
+
+	public Vector2 localSize
+	{
+		get { return new Vector2(width, height); }
+	}
+
+	public void UpdateAnchors()
+	{
+	}
+
+	public void Update()
+	{
+	}
 }
 
-public class UISprite : UIWidget
+public class UIBasicSprite : UIWidget
+{
+}
+
+public class UISprite : UIBasicSprite
 {
 	public string spriteName;
 }
@@ -26,7 +44,7 @@ public class UILabel : UIWidget
 	public string text = string.Empty;
 }
 
-public class UITexture : UIWidget
+public class UITexture : UIBasicSprite
 {
 	public Texture mainTexture;
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's math types: Vector2, Vector3, Quaternion, Color, Mathf and Random (plain float maths).
+// Stand-in for UnityEngine's math types: Vector2, Vector3, Quaternion, Matrix4x4 (a translation), Color, Mathf and Random
+// (plain float maths).
 using System;
 
 namespace UnityEngine
@@ -162,6 +163,24 @@ namespace UnityEngine
 		}
 
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")"; }
+	}
+
+	// A translation (the only placing the transforms here do).
+	public struct Matrix4x4
+	{
+		private Vector3 m_offset;
+
+		public static Matrix4x4 Translate(Vector3 offset)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			m.m_offset = offset;
+			return m;
+		}
+
+		public Vector3 MultiplyPoint(Vector3 point)
+		{
+			return point + m_offset;
+		}
 	}
 
 	public struct Color

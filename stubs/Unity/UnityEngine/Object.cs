@@ -692,6 +692,12 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
+		// Positions compose by translation only, so world to local is a move by -position.
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return Matrix4x4.Translate(-position); }
+		}
+
 		// The x axis of the transform in world space.
 		public Vector3 right
 		{

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine's pointer input and ray casting (Input, Camera, Ray, RaycastHit, Physics, Collider,
-// BoxCollider). There is no screen nor geometry here: the host clicks a collider (UnityHost.Click, the stand-in's own),
-// which makes Input.GetMouseButtonDown(0) true during the next frame, and a ray cast in that frame hits that collider.
-// Camera.main is the first active camera tagged "MainCamera".
+// Stand-in for UnityEngine's pointer input and ray casting (Input, Touch, TouchPhase, Camera, Ray, RaycastHit,
+// Physics, Collider, BoxCollider). There is no screen nor geometry here: the host clicks a collider (UnityHost.Click,
+// the stand-in's own), which makes Input.GetMouseButtonDown(0) true during the next frame and GetMouseButtonUp(0) in
+// the frame after, and a ray cast in the first frame hits that collider. There are no touches (touchCount is 0).
+// Camera.main is the first active camera tagged "MainCamera"; a camera maps screen points to world points as they are.
 namespace UnityEngine
 {
 	public static partial class UnityHost
@@ -28,6 +29,36 @@ namespace UnityEngine
 		{
 			return button == 0 && Time.frameCount == UnityHost.s_clickFrame;
 		}
+
+		public static bool GetMouseButtonUp(int button)
+		{
+			return button == 0 && Time.frameCount == UnityHost.s_clickFrame + 1;
+		}
+
+		public static int touchCount
+		{
+			get { return 0; }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			throw new System.ArgumentException("Index out of bounds.");
+		}
+	}
+
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled,
+	}
+
+	public struct Touch
+	{
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
 	}
 
 	public struct Ray
@@ -79,6 +110,11 @@ namespace UnityEngine
 						return c;
 				return null;
 			}
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return position;
 		}
 
 		public Ray ScreenPointToRay(Vector3 position)

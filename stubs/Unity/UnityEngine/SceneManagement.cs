@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement's SceneManager.LoadScene: at the start of the next frame it runs what the
 // host registered for that name (UnityHost.RegisterScene), else nothing. Engine scenes are not part of this build, and
-// no scene is ever unloaded (Single and Additive behave alike). LoadScene(int) looks up the index written in decimal.
+// no scene is ever unloaded (Single and Additive behave alike; UnloadScene only answers true). LoadScene(int) looks up the index written in decimal.
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -24,6 +24,11 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			UnityHost.QueueScene(sceneName);
+		}
+
+		public static bool UnloadScene(string sceneName)
+		{
+			return true;
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Settings;
 using SELSALIO.Common.Modal;
 using SELSALIO.Chat;
 using SELSALIO.Views.UI;
@@ -15,11 +14,11 @@ using SELSALIO.Game.Common.Modal;
 
 namespace SELSALIO.Game.Common
 {
-    public class LGVGame : LGVActiveObject
+    public class LGVGame : LGVActiveObject, ILGVGame
     {
-                public LGGameBase m_adapterHelper = null;
+                public LGGameBase m_adapterHelper { get; set; }
 
-                public LGMGame m_model;
+                public LGMGame m_model { get; set; }
         protected LGChat m_chat = null;
                 public GameObject m_window;
                 public UIWidget m_modalLayer;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Common.TCP;
-using SELSALIO.Game.Common.Model;
 using UnityEngine;
 
 namespace SELSALIO.Game.Common.Card

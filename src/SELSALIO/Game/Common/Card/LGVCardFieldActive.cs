@@ -1,7 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Common.TCP;
-using SELSALIO.Game.Common.Model;
 using UnityEngine;
 
 namespace SELSALIO.Game.Common.Card

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Common.TCP;
-using SELSALIO.Game.Common.Model;
 using UnityEngine;
 
 namespace SELSALIO.Game.Common.Card

@@ -2,8 +2,6 @@ namespace SELSALIO.Game.Common.Place {
 	using UnityEngine;
 	using System.Collections;
 	using SELSALIO.Common;
-	using SELSALIO.Common.Debug;
-	using SELSALIO.Common.Utils;
 	using SELSALIO.Common.Events;
 	
 	/// <summary>
