@@ -1,0 +1,47 @@
+// The game scene as the uGUI lobby opens it: a new LGSGame, then its table. A table of the user's own (id 0) has no
+// rules yet, so the game shows the table creation form, and Create sends the rules chosen there.
+using UnityEngine;
+using UnityEngine.UI;
+using SELSALIO.Common;
+using SELSALIO.Models;
+using Xunit;
+
+public class GameSceneTests
+{
+	static Dropdown Choice(GameObject form, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(form.transform);
+		Dropdown d = go.AddComponent<Dropdown>();
+		d.captionText = go.AddComponent<Text>();
+		return d;
+	}
+
+	[Fact]
+	public void QuickPlayCreatesATableWithTheChosenRules()
+	{
+		Host.Start("game-create");
+		MenuOnline.instance.modal = new GameObject("Modal");
+		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
+		GameObject form = new GameObject("CreateGame");
+		LGVBKozelConvention rules = form.AddComponent<LGVBKozelConvention>();
+		rules.playersNum = Choice(form, "Players");
+		rules.penalty = Choice(form, "Penalty");
+		rules.bet = Choice(form, "Bet");
+		rules.bCreate = form.AddComponent<Button>();
+		UnityHost.RegisterResource("Prefab/Revolver/CreateGame", form);
+
+		new LGSGame();
+		LGSGame.table = new LGMTable("bura", 1, 0);
+		LGVBKozelConvention shown = null;
+		Assert.True(Host.Run(() => (shown = Object.FindObjectOfType<LGVBKozelConvention>()) != null && shown.bet.options.Count > 0), "form shown");
+
+		shown.playersNum.captionText.text = "3";
+		shown.penalty.captionText.text = "12";
+		shown.bet.value = 2;
+		shown.ButtonCreate();
+		Assert.True(Host.Run(() => LGSGame.table.m_convention.m_xml != null), "rules applied");
+		LGData applied = LGSGame.table.m_convention.m_xml;
+		Assert.Equal(new[] { 3, 10000, 12, 2 }, new[] { applied.attrInt("places"), applied.attrInt("bet"), applied.attrInt("maxscore"), applied.attrInt("gametype") });
+	}
+}
