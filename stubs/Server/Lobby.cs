@@ -5,7 +5,8 @@
 // A table's own commands come on <table path>/<name>; its creator addresses it as /<handle>/<room>/0 (the client keeps
 // id 0 for the table it makes). They are answered from the table commands (TableCommand): client_ready (a new table
 // on id 0, else the user waits at the table), apply_convention (the creator's rules: the table opens in the lobby)
-// and waiter_to_player (a place). A user is at one table at a time and leaves it with the last connection.
+// and waiter_to_player (a place); the table's other commands and its table_update pushes are in Table.cs. A user is
+// at one table at a time and leaves it with the last connection.
 using System.Xml.Linq;
 
 namespace StandIn;
@@ -19,7 +20,7 @@ class Room
 	public string Path => "/" + Handle + "/" + Id;
 }
 
-class Table
+partial class Table
 {
 	public int Id;
 	public string Handle;
@@ -172,12 +173,15 @@ static class Lobby
 	{
 		foreach (var t in Tables.Values.Where(x => x.Has(uid)).ToList())
 		{
+			var del = t.Del(uid);
+			if (t.Places.Contains(uid)) t.Stop(uid);
 			for (int i = 0; i < t.Places.Length; i++)
 				if (t.Places[i] == uid) t.Places[i] = 0;
 			t.Waiters.Remove(uid);
 			t.Watchers.Remove(uid);
 			if (!t.Empty)
 			{
+				t.Update(uid, del);
 				Changed(t);
 				continue;
 			}
@@ -196,14 +200,18 @@ static class Lobby
 
 	// ---- the table's commands
 
-	// none -> <user id game_id game_version intention/>[<convention ../>]; the user waits at the table
+	// none -> <user id game_id game_version intention/>[<convention ../>]; the user waits at the table (waiter_add to
+	// the others)
 	static Reply ClientReady(Client c, Table t, Req q)
 	{
 		int uid = c.User.Id;
+		if (q.Path == "/" + t.Handle + "/" + t.Room + "/0/client_ready") t.Zero.Add(uid);
+		else t.Zero.Remove(uid);
 		if (!t.Has(uid))
 		{
 			Leave(uid);
 			t.Waiters.Add(uid);
+			t.Update(uid, t.Change("waiter_add", uid));
 			Changed(t);
 		}
 		var reply = Reply.Ok(new XElement("user", new XAttribute("id", uid), new XAttribute("game_id", 80),
@@ -234,7 +242,8 @@ static class Lobby
 		return Reply.Ok(new XElement(cv));
 	}
 
-	// <place pid/> (-1: any free place) -> <user id rating_total rating_game/>
+	// <place pid/> (-1: any free place) -> <user id rating_total rating_game/>; table_update waiter_del + player_add to
+	// all at the table, to the user ahead of the reply
 	static Reply WaiterToPlayer(Client c, Table t, Req q)
 	{
 		int uid = c.User.Id;
@@ -244,8 +253,12 @@ static class Lobby
 			return Reply.Fail(ErrorTableJoin);
 		t.Waiters.Remove(uid);
 		t.Places[pid - 1] = uid;
+		c.Release();
+		t.Update(0, t.Change("waiter_del", uid), t.Change("player_add", uid));
+		c.Hold();
 		Changed(t);
-		return Reply.Ok(new XElement("user", new XAttribute("id", uid), new XAttribute("rating_total", 0),
-			new XAttribute("rating_game", 0)));
+		int rating = Table.Rating(uid);
+		return Reply.Ok(new XElement("user", new XAttribute("id", uid), new XAttribute("rating_total", rating),
+			new XAttribute("rating_game", rating)));
 	}
 }

@@ -18,6 +18,7 @@ static class Program
 		Contacts.Register(Net.Commands);
 		Chat.Register(Net.Commands);
 		Lobby.Register(Net.Commands);
+		Table.Register();
 		Users.Register(Net.Commands);
 		Awards.Register(Net.Commands);
 		Web.Register(Net.Routes);
