@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Reflection;
 using System.Collections.Generic;
+using SELSALIO.Common;
 
 public class LGSTableInfo : SELSALIO.Common.Navigator.LGNavigatorScene, ILGNavbarSegue
 {

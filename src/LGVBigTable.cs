@@ -1,5 +1,4 @@
 using UnityEngine;
-using PEPSILib.Log;
 using SELSALIO.Common;
 using SELSALIO.Models;
 

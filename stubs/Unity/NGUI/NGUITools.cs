@@ -1,5 +1,5 @@
 // Stand-in for NGUI's NGUITools helpers: AddChild (an instance of a prefab under a parent, at the parent's origin,
-// keeping the instance's "(Clone)" name) and Destroy.
+// keeping the instance's "(Clone)" name), AddMissingComponent and Destroy.
 using UnityEngine;
 
 public static class NGUITools
@@ -11,6 +11,14 @@ public static class NGUITools
 		go.transform.localRotation = Quaternion.identity;
 		go.transform.localScale = Vector3.one;
 		return go;
+	}
+
+	public static T AddMissingComponent<T>(GameObject go) where T : Component
+	{
+		T comp = go.GetComponent<T>();
+		if (comp == null)
+			comp = go.AddComponent<T>();
+		return comp;
 	}
 
 	public static void Destroy(Object obj)

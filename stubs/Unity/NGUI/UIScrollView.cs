@@ -4,6 +4,9 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
+	public void ResetPosition()
+	{
+	}
 }
 
 public class UIDragScrollView : MonoBehaviour
