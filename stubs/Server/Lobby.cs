@@ -247,12 +247,7 @@ static class Lobby
 	static Reply WaiterToPlayer(Client c, Table t, Req q)
 	{
 		int uid = c.User.Id;
-		int pid = int.TryParse(q.Attr("place", "pid"), out int p) ? p : -1;
-		if (pid < 1) pid = Array.IndexOf(t.Places, 0) + 1;
-		if (!t.Waiters.Contains(uid) || pid < 1 || pid > t.Places.Length || t.Places[pid - 1] != 0)
-			return Reply.Fail(ErrorTableJoin);
-		t.Waiters.Remove(uid);
-		t.Places[pid - 1] = uid;
+		if (!t.Sit(uid, t.Waiters, q)) return Reply.Fail(ErrorTableJoin);
 		c.Release();
 		t.Update(0, t.Change("waiter_del", uid), t.Change("player_add", uid));
 		c.Hold();

@@ -55,8 +55,8 @@ partial class Table
 		Lobby.TableCommand("save", SaveData);
 		Lobby.TableCommand("load", Load);
 		Lobby.TableCommand("voting_request", VotingRequest);
-		Lobby.TableCommand("voting_accept", VotingAccept);
-		Lobby.TableCommand("voting_decline", VotingDecline);
+		Lobby.TableCommand("voting_accept", (c, t, q) => Answer(c, t, true));
+		Lobby.TableCommand("voting_decline", (c, t, q) => Answer(c, t, false));
 	}
 
 	// ---- pushes
@@ -85,6 +85,17 @@ partial class Table
 
 	// the change of the user leaving the table
 	public XElement Del(int uid) => Change(Places.Contains(uid) ? "player_del" : Watchers.Contains(uid) ? "watcher_del" : "waiter_del", uid);
+
+	// the user of the list takes the place <place pid/> asks for (-1: any free one) if it is free
+	public bool Sit(int uid, List<int> from, Req q)
+	{
+		int pid = int.TryParse(q.Attr("place", "pid"), out int p) ? p : -1;
+		if (pid < 1) pid = Array.IndexOf(Places, 0) + 1;
+		if (!from.Contains(uid) || pid < 1 || pid > Places.Length || Places[pid - 1] != 0) return false;
+		from.Remove(uid);
+		Places[pid - 1] = uid;
+		return true;
+	}
 
 	// a player leaves its place: no game until the places are taken again
 	public void Stop(int uid)
@@ -130,12 +141,7 @@ partial class Table
 	static Reply WatcherToPlayer(Client c, Table t, Req q)
 	{
 		int uid = c.User.Id;
-		int pid = int.TryParse(q.Attr("place", "pid"), out int p) ? p : -1;
-		if (pid < 1) pid = Array.IndexOf(t.Places, 0) + 1;
-		if (!t.Watchers.Contains(uid) || pid < 1 || pid > t.Places.Length || t.Places[pid - 1] != 0)
-			return Reply.Fail(ErrorWatcherToPlayer);
-		t.Watchers.Remove(uid);
-		t.Places[pid - 1] = uid;
+		if (!t.Sit(uid, t.Watchers, q)) return Reply.Fail(ErrorWatcherToPlayer);
 		t.Update(uid, t.Change("watcher_del", uid), t.Change("player_add", uid));
 		Lobby.Changed(t);
 		return Reply.Ok(t.TableNode(uid));
@@ -250,27 +256,17 @@ partial class Table
 		return Reply.Ok();
 	}
 
-	// <data subject/> -> ok; voting_accept <user id/> to the others; the vote passes when every player accepted
-	static Reply VotingAccept(Client c, Table t, Req q)
-	{
-		int uid = c.User.Id;
-		if (!t.Places.Contains(uid)) return Reply.Fail(ErrorNotYourPlace);
-		if (t.m_vote == null) return Reply.Fail(ErrorVotingNotActivated);
-		if (!t.m_votes.Add(uid)) return Reply.Fail(ErrorVotingVoted);
-		t.Tell("voting_accept", t.All.Where(x => x != uid), new XElement("user", new XAttribute("id", uid)));
-		t.Count();
-		return Reply.Ok();
-	}
-
-	// <data subject/> -> ok; voting_decline <user id/> to the others; the vote fails
-	static Reply VotingDecline(Client c, Table t, Req q)
+	// <data subject/> -> ok; voting_accept|voting_decline <user id/> to the others; the vote passes when every player
+	// accepted, fails when one declines
+	static Reply Answer(Client c, Table t, bool accept)
 	{
 		int uid = c.User.Id;
 		if (!t.Places.Contains(uid)) return Reply.Fail(ErrorNotYourPlace);
 		if (t.m_vote == null) return Reply.Fail(ErrorVotingNotActivated);
 		if (t.m_votes.Contains(uid)) return Reply.Fail(ErrorVotingVoted);
-		t.Tell("voting_decline", t.All.Where(x => x != uid), new XElement("user", new XAttribute("id", uid)));
-		t.Close(0);
+		t.Tell(accept ? "voting_accept" : "voting_decline", t.All.Where(x => x != uid), new XElement("user", new XAttribute("id", uid)));
+		if (!accept) t.Close(0);
+		else if (t.m_votes.Add(uid)) t.Count();
 		return Reply.Ok();
 	}
 
