@@ -1,5 +1,6 @@
 // Stand-in for NGUI's NGUITools helpers: AddChild (an instance of a prefab under a parent, at the parent's origin,
-// keeping the instance's "(Clone)" name), AddWidget (a new child holding a widget of the given type) and Destroy.
+// keeping the instance's "(Clone)" name), AddWidget (a new child holding a widget of the given type),
+// AddMissingComponent and Destroy.
 using UnityEngine;
 
 public static class NGUITools
@@ -18,6 +19,14 @@ public static class NGUITools
 		GameObject child = new GameObject(typeof(T).Name);
 		child.transform.SetParent(go.transform);
 		return child.AddComponent<T>();
+	}
+
+	public static T AddMissingComponent<T>(GameObject go) where T : Component
+	{
+		T comp = go.GetComponent<T>();
+		if (comp == null)
+			comp = go.AddComponent<T>();
+		return comp;
 	}
 
 	public static void Destroy(Object obj)
