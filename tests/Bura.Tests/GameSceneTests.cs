@@ -1,5 +1,8 @@
 // The game scene as the uGUI lobby opens it: a new LGSGame, then its table. A table of the user's own (id 0) has no
-// rules yet, so the game shows the table creation form, and Create sends the rules chosen there.
+// rules yet, so the game shows the table creation form, and Create sends the rules chosen there; at another's table
+// the user takes a free place and is ready to play.
+using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
@@ -43,5 +46,27 @@ public class GameSceneTests
 		Assert.True(Host.Run(() => LGSGame.table.m_convention.m_xml != null), "rules applied");
 		LGData applied = LGSGame.table.m_convention.m_xml;
 		Assert.Equal(new[] { 3, 10000, 12, 2 }, new[] { applied.attrInt("places"), applied.attrInt("bet"), applied.attrInt("maxscore"), applied.attrInt("gametype") });
+	}
+
+	[Fact]
+	public void JoiningATableSeatsTheUserReadyToPlay()
+	{
+		Host.Start("game-join");
+		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
+		RawUser other = new RawUser("game-join-other");
+		other.send("/bura/5/0/client_ready", null);
+		other.send("/bura/5/0/apply_convention", new XElement("convention", new XAttribute("places", 2), new XAttribute("chpr", 100),
+			new XAttribute("chcn", 1), new XAttribute("ttm", 20), new XAttribute("rtm", 60), new XAttribute("maxscore", 12)));
+		other.send("/bura/5/0/context", null);
+		other.send("/bura/5/0/waiter_to_player", new XElement("place", new XAttribute("pid", -1)));
+		XElement tables = other.send("/lobby/room_enter", new XElement("room", new XAttribute("id", 5), new XAttribute("handle", "bura")));
+
+		new LGSGame();
+		LGSGame.table = new LGMTable("bura", 5, tables.Element("tables").Elements().Max(t => (int)t.Attribute("id")));
+		int me = Host.app.session().id();
+		Assert.True(Host.Run(() => other.pushed("/bura/5/0/table_update").Any(p => (string)p.Element("player_add")?.Element("user").Attribute("id") == me.ToString())), "seated");
+		Assert.True(Host.Run(() => LGSGame.table.playerByPlaceId(2) != null && LGSGame.table.playerByPlaceId(2).m_id == me), "seated here");
+		other.send("/bura/5/0/game_ready", null);
+		Assert.True(Host.Run(() => other.pushed("/bura/5/0/game_offer").Any()), "game offered");
 	}
 }
