@@ -20,4 +20,14 @@ public class AnimationController : MonoBehaviour {
 			users[i].text = (i < players.Count) ? players[i].m_nick : string.Empty;
 		}
 	}
+
+	// the empty avatar that ends the animation is hidden
+	public void UpdateView (Transform view) {
+		view.gameObject.SetActive(false);
+	}
+
+	// the part of the GUI so named is shown
+	public void ShowGUI (string name) {
+		transform.Find(name).gameObject.SetActive(true);
+	}
 }

@@ -45,4 +45,6 @@ public class GameGUI : MonoBehaviour
 	}
 
 	public static bool offline = false;
+
+	public static bool isTournament;
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 using System.Collections.Generic;
-using LGSGame;
+using static LGSGame;
 
 public class RVCardDeck : MonoBehaviour, ILGVCardCollection, ILGVCardDeck {
     public LGMCardDeck m_model;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using LGSGame;
+using static LGSGame;
 using SELSALIO.Game.Common.Card;
 using System.Collections.Generic;
 

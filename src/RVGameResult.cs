@@ -1,12 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
-using LG.Base;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Bura;
 using SELSALIO.Game.Common.Convention;
-using LGSGame;
+using static LGSGame;
 
 public class RVGameResult : MonoBehaviour {
 

@@ -636,6 +636,12 @@ namespace UnityEngine
 			m_parent.m_children.Add(this);
 		}
 
+		// Moves this transform to the start of its parent's children.
+		public void SetAsFirstSibling()
+		{
+			SetSiblingIndex(0);
+		}
+
 		// Moves this transform to the place index among its parent's children.
 		public void SetSiblingIndex(int index)
 		{

@@ -25,5 +25,9 @@ namespace UnityEngine.SceneManagement
 		{
 			UnityHost.QueueScene(sceneName);
 		}
+
+		public static void UnloadScene(string sceneName)
+		{
+		}
 	}
 }

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+using SELSALIO.Game.Bura;
+
+// the menu of the online game
+public class MenuScript : MonoBehaviour {
+
+	public static MenuScript instance;
+
+	public Button bSurrender;
+
+	void Awake () {
+		instance = this;
+	}
+
+	public void ButtonSurrender () {
+		bSurrender.interactable = false;
+		(GameRevolver.instance.m_model as LGMBura).surrender();
+	}
+
+	public void ButtonExit () {
+		GameRevolver.instance.exit();
+	}
+}
