@@ -54,18 +54,7 @@ public static class Host
 			StartServer();
 		}
 
-		UnityHost.LogWriter = Environment.GetEnvironmentVariable("BURA_LOG") != null ? Console.Out : null;
-		UnityHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "bura-tests", device);
-		if (Directory.Exists(UnityHost.PersistentDataPath))
-		{
-			Directory.Delete(UnityHost.PersistentDataPath, true);
-		}
-		UnityHost.DeviceUniqueIdentifier = device;
-
-		GameObject root = new GameObject("Root");
-		root.AddComponent<GameGUI>();
-		root.AddComponent<MenuOnline>();
-		root.AddComponent<LGRoot>();
+		GameObject root = Driver.Start(device);
 		if (server)
 		{
 			Assert.True(Run(() => app.session().isOpen()), "session open");
@@ -82,16 +71,6 @@ public static class Host
 	// steps frames until done() or the time is out
 	public static bool Run(Func<bool> done, double seconds = 10)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			if (clock.Elapsed.TotalSeconds > seconds)
-			{
-				return false;
-			}
-			UnityHost.Step();
-			Thread.Sleep(2);
-		}
-		return true;
+		return Driver.Run(done, seconds);
 	}
 }

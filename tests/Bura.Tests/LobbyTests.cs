@@ -70,62 +70,12 @@ public class LobbyTests
 		}
 	}
 
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go.AddComponent<T>();
-	}
-
-	static GameObject Add(GameObject parent, string name)
-	{
-		return Add<Transform>(parent, name).gameObject;
-	}
-
-	// the room screen as the scene has it: the lobby object with its table places, filter labels and drum
+	// the room screen as the scene has it
 	static RVQuickCollection Lobby(string device)
 	{
 		Host.Start(device);
-		MenuOnline menu = MenuOnline.instance;
-		menu.guiCamera = new GameObject("GUI Camera");
-		menu.mainMenu = new GameObject("MainMenu");
-		menu.modal = new GameObject("Modal");
-
-		GameObject cell = new GameObject("TableCell");
-		cell.AddComponent<RectTransform>();
-		OnlineTable table = cell.AddComponent<OnlineTable>();
-		table.shine = cell.AddComponent<Animator>();
-		table.tCash = Add<Text>(cell, "Cash");
-		table.tPoints = Add<Text>(cell, "Points");
-		table.deleteIcon = Add(cell, "Delete");
-		table.deleteIcon.SetActive(false);
-		table.iLock = Add(cell, "Lock");
-		table.iLock.SetActive(false);
-		table.players = Enumerable.Range(0, 4).Select(i => Add<Toggle>(cell, "Player" + i)).ToArray();
-		UnityHost.RegisterResource("Prefab/Revolver/TableCell", cell);
-
-		GameObject lobby = new GameObject("Lobby");
-		lobby.SetActive(false);
-		GameLobby gameLobby = lobby.AddComponent<GameLobby>();
-		gameLobby.buttonJoin = Add(lobby, "Join");
-		gameLobby.filters = Enumerable.Range(0, 3).Select(i => Add<Text>(lobby, "Filter" + i)).ToArray();
-		RVQuickCollection collection = lobby.AddComponent<RVQuickCollection>();
-		collection.tablePrefab = cell;
-		collection.highlight = Add(lobby, "Highlight");
-		collection.places = Enumerable.Range(0, 6).Select(i => Add(lobby, "Place" + i).transform).ToArray();
-		for (int i = 0; i < 6; i++)
-		{
-			collection.places[i].localPosition = new Vector3(i * 100, 0, 0);
-		}
-		DrumBlur drum = lobby.AddComponent<DrumBlur>();
-		drum.collection = collection;
-		drum.upArrow = Add(lobby, "Up");
-		drum.downArrow = Add(lobby, "Down");
-		drum.blur = Add(lobby, "Blur");
-		lobby.AddComponent<AnimationController>().users = new Text[0];
-		lobby.AddComponent<RVQuick>();
-		lobby.SetActive(true);
-		Assert.True(Host.Run(() => !menu.modal.activeSelf), "room entered");
+		RVQuickCollection collection = Driver.Lobby();
+		Assert.True(Host.Run(() => !MenuOnline.instance.modal.activeSelf), "room entered");
 		return collection;
 	}
 

@@ -13,9 +13,6 @@ using Xunit;
 
 public class RevolverTests : IDisposable
 {
-	static readonly string[] Suits = { "Spade", "Club", "Diamond", "Heart" };
-	static readonly string[] Ranks = { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" };
-
 	// the game as the adapter creates it, without the server's adapter: what it sends goes nowhere
 	class Bura : LGABura
 	{
@@ -32,95 +29,6 @@ public class RevolverTests : IDisposable
 	public void Dispose()
 	{
 		UnityHost.RethrowExceptions = false;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go;
-	}
-
-	static Button NewButton(GameObject parent, string name)
-	{
-		return Child(parent, name).AddComponent<Button>();
-	}
-
-	// built inactive, so that the components wake with their fields set, as a prefab's do
-	static void RegisterRoot()
-	{
-		GameObject root = new GameObject("Root") { tag = "Root" };
-		root.SetActive(false);
-		GameObject table = Child(root, "Table");
-		for (int i = 0; i < 8; i++)
-			Child(table, "Slot");
-		table.AddComponent<DeckController>();
-		root.AddComponent<SlotController>();
-		TouchScript touch = root.AddComponent<TouchScript>();
-		touch.bTurn = NewButton(root, "Turn");
-		touch.bCombination = NewButton(root, "Combination");
-		root.AddComponent<MenuScript>().bSurrender = NewButton(root, "Surrender");
-
-		GameRevolver revolver = root.AddComponent<GameRevolver>();
-		revolver.tCard = Child(root, "Trump").AddComponent<TrumpCard>();
-		GameObject panel = Child(root, "Result");
-		RVGameResult result = panel.AddComponent<RVGameResult>();
-		result.bExit = Child(panel, "Exit");
-		result.bClose = Child(panel, "Close");
-		result.bAgain = Child(panel, "Again");
-		result.bJoin = Child(panel, "Join");
-		result.bWatch = Child(panel, "Watch");
-		result.bBank = Child(panel, "Bank");
-		panel.SetActive(false);
-		revolver.result = result;
-
-		revolver.r_places = new List<RVGamePlace>();
-		for (int i = 1; i <= 2; i++)
-		{
-			GameObject seat = Child(root, "Place_" + i);
-			if (i == 1)
-				seat.tag = "Player";
-			PlayerAvatar avatar = seat.AddComponent<PlayerAvatar>();
-			avatar.userName = Child(seat, "Name").AddComponent<Text>();
-			RVGamePlace place = seat.AddComponent<RVGamePlace>();
-			place.glow = seat.AddComponent<Animator>();
-			place.timer = Child(seat, "Timer").AddComponent<RoundTimer>();
-			place.timer.tTurn = Child(seat, "Turn").AddComponent<Text>();
-			place.timer.tGame = Child(seat, "Game").AddComponent<Text>();
-			GameObject score = Child(seat, "Score");
-			score.AddComponent<Text>();
-			place.aScore = score.AddComponent<RVScore>();
-			place.aScore.roundScore = Child(seat, "RoundScore").AddComponent<Text>();
-			place.player = Child(root, "Player_" + i);
-			place.player.AddComponent<HandController>();
-			place.cardTrick = Child(root, "Pile_" + i).AddComponent<RVCardTrick>();
-			revolver.r_places.Add(place);
-		}
-		root.SetActive(true);
-		revolver.r_places[1].gameObject.SetActive(true);
-		UnityHost.RegisterResource("Prefab/Revolver/Root", root);
-	}
-
-	// the cards, named <id>_<suit>_<rank> as the game's card ids: (suit-1)*13 + value-1
-	static void RegisterScene()
-	{
-		UnityHost.RegisterScene("GameScene", () =>
-		{
-			GameObject deck = new GameObject("Deck");
-			for (int suit = 0; suit < 4; suit++)
-				for (int value = 6; value <= 14; value++)
-				{
-					GameObject card = Child(deck, (suit * 13 + value - 1) + "_" + Suits[suit] + "_" + Ranks[value - 2]);
-					card.tag = "Card";
-					card.AddComponent<MeshRenderer>().materials = new[] { new Material(), new Material() };
-					card.AddComponent<BoxCollider>();
-					card.AddComponent<CardController>();
-				}
-			deck.AddComponent<ArrangeCards>();
-			deck.AddComponent<MixCards>();
-			deck.AddComponent<RVCardDeck>();
-			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		});
 	}
 
 	static LGData Packet(string name, params object[] attrs)
@@ -146,9 +54,7 @@ public class RevolverTests : IDisposable
 	{
 		Host.Start("rv-deal");
 		UnityHost.RethrowExceptions = true;
-		UnityHost.RegisterResource("Skins/phone/sd/img/flags/c0", new Texture2D(16, 11));
-		RegisterRoot();
-		RegisterScene();
+		Driver.RegisterRevolver();
 		RawUser opponent = new RawUser("rv-deal-b");
 		LGMTable table = new LGMTable("bkozel2", 1, 7);
 		table.m_places.Add(new LGMPlace(1));

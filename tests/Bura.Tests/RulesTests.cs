@@ -64,12 +64,11 @@ public class RulesTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("BURA_SERVER", "127.0.0.1:1");
 		Host.Start("rules", false);
-		// the Revolver view's scene objects the rules call: the trick's winner, the recovery
+		// the Revolver view's scene objects the rules call (the trick's winner, the recovery), not bound to the games
 		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
-		GameObject revolver = new GameObject("Revolver");
-		revolver.SetActive(false);
-		DeckController.instance = revolver.AddComponent<DeckController>();
-		GameRevolver.instance = revolver.AddComponent<GameRevolver>();
+		Driver.Root();
+		Driver.Deck();
+		UnityHost.Step();
 	}
 
 	public void Dispose()

@@ -1,0 +1,69 @@
+// The second player: the program as Unity runs it for the device, in the room lobby; it joins the table of the given
+// player the way the user does and plays by tapping its cards, and tells what it sees, a line each:
+// user <id>, seated <place> or watching, dealt <card ids>, trick <round score of each place>, game_end, balance <cents>.
+// It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
+// Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id> [seconds]
+using System;
+using System.Linq;
+using System.Threading;
+using SELSALIO.Common;
+using SELSALIO.Game.Bura;
+using SELSALIO.Game.Bura.Place;
+using SELSALIO.Game.Common.Place;
+
+public static class Program
+{
+	static string s_role = "";
+
+	static void Say(string line)
+	{
+		Console.WriteLine(line);
+	}
+
+	public static int Main(string[] args)
+	{
+		int player = int.Parse(args[1]);
+		double seconds = args.Length > 2 ? double.Parse(args[2]) : 120;
+		string input = null;
+		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) input = l; input = "quit"; }) { IsBackground = true }.Start();
+
+		Driver.Start(args[0]);
+		Driver.RegisterRevolver();
+		LGApplication app = LGApplication.app();
+		Driver.Run(() => app.session().isOpen(), 20);
+		Say("user " + app.session().id());
+		Driver.Lobby();
+		Driver.Run(() => Driver.Join(player), 20);
+
+		string dealt = "", tricks = "", balance = "";
+		bool ended = false;
+		Driver.Run(() =>
+		{
+			Driver.Play();
+			LGMBura game = Driver.Game();
+			if (game != null && game.m_places.Count > 0)
+			{
+				string role = game.placeMy() != null ? "seated " + game.placeMy().m_id : "watching";
+				if (role != s_role) Say(role);
+				s_role = role;
+				string hand = string.Join(",", Driver.Hand().Select(c => c.m_id));
+				if (dealt == "" && hand != "") Say("dealt " + hand);
+				dealt = hand;
+				string t = string.Join(",", game.m_places.Select(p => ((LGMBuraPlace)p).m_trick.cardCount()));
+				if (t != tricks && t.Split(',').Any(n => n != "0")) Say("trick " + string.Join(",", game.m_places.Select(p => p.m_scoreRound)));
+				tricks = t;
+				bool end = GameRevolver.instance.result.gameObject.activeSelf;
+				if (end && !ended) Say("game_end");
+				ended = end;
+			}
+			string b = "balance " + app.session().balance();
+			if (b != balance) Say(b);
+			balance = b;
+			if (input == "exit") MenuScript.instance.ButtonExit();
+			if (input == "exit") input = null;
+			return input == "quit";
+		}, seconds);
+		UnityEngine.UnityHost.SendApplicationQuit();
+		return 0;
+	}
+}
