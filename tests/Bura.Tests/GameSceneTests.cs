@@ -20,12 +20,9 @@ public class GameSceneTests
 		return d;
 	}
 
-	[Fact]
-	public void QuickPlayCreatesATableWithTheChosenRules()
+	// the table creation form of Prefab/Revolver/CreateGame
+	public static void RegisterForm()
 	{
-		Host.Start("game-create");
-		MenuOnline.instance.modal = new GameObject("Modal");
-		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
 		GameObject form = new GameObject("CreateGame");
 		LGVBKozelConvention rules = form.AddComponent<LGVBKozelConvention>();
 		rules.playersNum = Choice(form, "Players");
@@ -33,6 +30,15 @@ public class GameSceneTests
 		rules.bet = Choice(form, "Bet");
 		rules.bCreate = form.AddComponent<Button>();
 		UnityHost.RegisterResource("Prefab/Revolver/CreateGame", form);
+	}
+
+	[Fact]
+	public void QuickPlayCreatesATableWithTheChosenRules()
+	{
+		Host.Start("game-create");
+		MenuOnline.instance.modal = new GameObject("Modal");
+		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
+		RegisterForm();
 
 		new LGSGame();
 		LGSGame.table = new LGMTable("bura", 1, 0);
