@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Game.Bura;
 using SELSALIO.Game.Bura.Place;
@@ -52,6 +53,8 @@ public class GameTests : IDisposable
 		}
 	}
 
+	const long Start = 100000;		// a new user's balance
+
 	Player m_other;
 
 	public void Dispose()
@@ -82,15 +85,46 @@ public class GameTests : IDisposable
 		return Driver.Game();
 	}
 
+	static int[] Ids(Transform t)
+	{
+		return t.GetComponentsInChildren<CardController>().Select(c => c.m_model.m_id).OrderBy(i => i).ToArray();
+	}
+
+	static int[] Ids(LGMCardCollection c)
+	{
+		return c.cards().Select(x => x.m_id).OrderBy(i => i).ToArray();
+	}
+
+	// each seat shows its player, hand, pile and round score as the model has them, and the clock of the seat to play runs
+	static bool Shown(LGMBura game)
+	{
+		foreach (RVGamePlace seat in GameRevolver.instance.r_places)
+		{
+			LGMBuraPlace place = (LGMBuraPlace)seat.m_model;
+			if (seat.GetComponent<PlayerAvatar>().userName.text != place.m_user.m_user.m_nick || !Ids(seat.player.transform).SequenceEqual(Ids(place.m_hand))
+				|| !Ids(seat.cardTrick.transform).SequenceEqual(Ids(place.m_trick)) || seat.aScore.GetComponent<Text>().text != place.m_scoreRound.ToString()
+				|| place.isTurn() && seat.timer.tTurn.text == "0")
+				return false;
+		}
+		return true;
+	}
+
 	[Fact]
 	public void TwoProgramsPlayAGameThroughTheServerToItsEnd()
 	{
 		LGMBura game = Begin("game-two");
-		long balance = Host.app.session().balance();
 		string dealt = m_other.Said("dealt");
 		Assert.Equal(string.Join(",", ((LGMBuraPlace)game.placeAt(1)).m_hand.cards().Select(c => c.m_id)), dealt.Substring(6));
+		Assert.True(Host.Run(() => Shown(game)), "the deal shown");
+		Assert.StartsWith("Guest", GameRevolver.instance.r_places[1].GetComponent<PlayerAvatar>().userName.text);
 		m_other.Said("trick");
-		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.gameObject.activeSelf; }, 120), "game end");
+		Assert.True(Host.Run(() => game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()) > 0 && GameRevolver.instance.IsMyTurn() && Shown(game)), "a trick shown");
+
+		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.bAgain.activeSelf; }, 120), "game end");
 		m_other.Said("game_end");
+		long other = long.Parse(m_other.Said("balance ").Substring(8));
+		Assert.True(Host.Run(() => Host.app.session().balance() != Start));
+		Assert.Equal(1000, Math.Abs(Host.app.session().balance() - Start));
+		Assert.Equal(2 * Start, Host.app.session().balance() + other);
 	}
 }
