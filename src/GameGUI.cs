@@ -1,4 +1,5 @@
 using UnityEngine;
+using SELSALIO.Models;
 
 public class GameGUI : MonoBehaviour
 {
@@ -47,4 +48,13 @@ public class GameGUI : MonoBehaviour
 	public static bool offline = false;
 
 	public static bool isTournament;
+
+	public LGTournament tournament;
+
+	// the tournament seats the user at its table ("/handle/room/table"): the game is entered as from the lobby
+	public void location(string path)
+	{
+		new LGSGame();
+		LGSGame.table = new LGMTable(path);
+	}
 }

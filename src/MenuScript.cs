@@ -9,6 +9,7 @@ public class MenuScript : MonoBehaviour {
 	public static System.Action buttonCancel;
 
 	public Button bSurrender;
+	public GameObject confirmPanel;
 
 	void Awake () {
 		instance = this;

@@ -121,6 +121,11 @@ namespace UnityEngine
 			Write("Exception: ", exception);
 		}
 
+		// the log is a stream here: nothing to clear
+		public static void ClearDeveloperConsole()
+		{
+		}
+
 		private static void Write(string prefix, object message)
 		{
 			TextWriter writer = UnityHost.LogWriter;

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.SceneManagement's SceneManager.LoadScene: at the start of the next frame it runs what the
-// host registered for that name (UnityHost.RegisterScene), else nothing. Engine scenes are not part of this build, and
-// no scene is ever unloaded (Single and Additive behave alike; UnloadScene only answers true). LoadScene(int) looks up the index written in decimal.
+// Stand-in for UnityEngine.SceneManagement's SceneManager and Scene: LoadScene at the start of the next frame runs what
+// the host registered for that name (UnityHost.RegisterScene), else nothing. Engine scenes are not part of this build:
+// a scene is loaded once its registered action has run, until UnloadScene, which destroys nothing (Single and Additive
+// behave alike). LoadScene(int) looks up the index written in decimal. GetSceneByName(name).isLoaded tells which.
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -28,7 +29,25 @@ namespace UnityEngine.SceneManagement
 
 		public static bool UnloadScene(string sceneName)
 		{
+			UnityHost.s_loadedScenes.Remove(sceneName);
 			return true;
 		}
+
+		public static Scene GetSceneByName(string name)
+		{
+			return new Scene(name);
+		}
+	}
+
+	public struct Scene
+	{
+		private readonly string m_name;
+
+		internal Scene(string name)
+		{
+			m_name = name;
+		}
+
+		public bool isLoaded { get { return UnityHost.s_loadedScenes.Contains(m_name); } }
 	}
 }

@@ -51,6 +51,7 @@ namespace UnityEngine
 		private static readonly ConcurrentQueue<KeyValuePair<int, Action>> s_posts = new ConcurrentQueue<KeyValuePair<int, Action>>();
 		private static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+		internal static readonly HashSet<string> s_loadedScenes = new HashSet<string>();
 		private static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 		private static readonly string[] s_textExtensions = { ".xml", ".txt", ".bytes", ".json", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 		internal static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
@@ -89,7 +90,10 @@ namespace UnityEngine
 				{
 					Action load;
 					if (s_scenes.TryGetValue(scene, out load))
+					{
+						s_loadedScenes.Add(scene);
 						Run(load);
+					}
 				}
 			}
 
@@ -269,6 +273,7 @@ namespace UnityEngine
 				lock (s_resources)
 					s_resources.Clear();
 				s_scenes.Clear();
+				s_loadedScenes.Clear();
 				PlayerPrefs.Clear();
 				s_generation++;
 				s_clock.Restart();
