@@ -195,5 +195,9 @@ public class GameRevolver : MonoBehaviour, ILGVGame
 	public void votingSuccessful(string subject) { }
 	public void votingFailed(string subject) { }
 
-	public void loadRecoverData(LGData data, bool immediate) { }
+	// the recovered deck's cards to the scene's cards, as a deal does
+	public void loadRecoverData(LGData data, bool immediate)
+	{
+		deck.onShuffle();
+	}
 }

@@ -100,22 +100,19 @@ static class Lobby
 	static void Route(Table t, string name) => Net.Commands[t.Path + "/" + name] =
 		(c, q) => c.User == null ? Reply.Fail(Session.ErrorLogon) : s_commands[name](c, t, q);
 
-	// id 0: client_ready makes a new table, the other commands go to the table the user made in the room
+	// id 0: client_ready makes a new table (unless the user is back at the one they made), the other commands go to the
+	// table the user made in the room
 	static Reply OwnTable(Client c, Room room, string name, Req q)
 	{
 		if (c.User == null) return Reply.Fail(Session.ErrorLogon);
-		Table t;
-		if (name == "client_ready")
+		Table t = Tables.Values.LastOrDefault(x => x.Creator == c.User.Id && x.Handle == room.Handle && x.Room == room.Id);
+		if (name == "client_ready" && (t == null || !t.Has(c.User.Id)))
 		{
 			t = new Table { Id = ++s_lastTable, Handle = room.Handle, Room = room.Id, Creator = c.User.Id };
 			Tables[t.Id] = t;
 			foreach (var n in s_commands.Keys) Route(t, n);
 		}
-		else
-		{
-			t = Tables.Values.LastOrDefault(x => x.Creator == c.User.Id && x.Handle == room.Handle && x.Room == room.Id);
-			if (t == null) return Reply.Fail(ErrorTableJoin);
-		}
+		else if (t == null) return Reply.Fail(ErrorTableJoin);
 		return s_commands[name](c, t, q);
 	}
 
@@ -168,10 +165,10 @@ static class Lobby
 		if (t.Listed) Tell(t, "table_set");
 	}
 
-	// the user leaves the table they are at; a table left empty goes
-	public static void Leave(int uid)
+	// the user leaves the table they are at (but for a running game they play in, when kept); a table left empty goes
+	public static void Leave(int uid, bool keep = false)
 	{
-		foreach (var t in Tables.Values.Where(x => x.Has(uid)).ToList())
+		foreach (var t in Tables.Values.Where(x => x.Has(uid) && !(keep && x.Running && x.Places.Contains(uid))).ToList())
 		{
 			var del = t.Del(uid);
 			if (t.Places.Contains(uid)) t.Stop(uid);
@@ -191,11 +188,12 @@ static class Lobby
 		}
 	}
 
-	// the connection no longer carries the user: out of the rooms, and off the table with the user's last connection
+	// the connection no longer carries the user: out of the rooms, and off the table with the user's last connection;
+	// a player keeps the place of a running game to come back to
 	public static void Detach(Client c, User u)
 	{
 		foreach (var r in Rooms.Values) r.Clients.Remove(c);
-		if (!Session.Connections(u).Any()) Leave(u.Id);
+		if (!Session.Connections(u).Any()) Leave(u.Id, true);
 	}
 
 	// ---- the table's commands

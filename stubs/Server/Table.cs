@@ -38,7 +38,7 @@ partial class Table
 	HashSet<int> m_votes = new();				// players who accepted it (the asker too)
 
 	IEnumerable<int> All => Players.Concat(Watchers).Concat(Waiters).ToList();
-	bool Running => State == "round_run";
+	public bool Running => State == "round_run";
 
 	public static int Rating(int uid) => s_ratings.GetValueOrDefault(uid);
 

@@ -22,6 +22,7 @@ public static class Driver
 	static readonly string[] Ranks = { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" };
 
 	static Queue<int> s_taps;
+	static float s_turn = -1;			// when the user's turn came
 
 	// the program as Unity starts it for the device: a root GameObject with the uGUI GameGUI, MenuOnline and LGRoot
 	public static GameObject Start(string device)
@@ -89,6 +90,7 @@ public static class Driver
 		TouchScript touch = root.AddComponent<TouchScript>();
 		touch.bTurn = Add<Button>(root, "Turn");
 		touch.bCombination = Add<Button>(root, "Combination");
+		touch.bTurn.interactable = touch.bCombination.interactable = false;
 		root.AddComponent<MenuScript>().bSurrender = Add<Button>(root, "Surrender");
 
 		GameRevolver revolver = root.AddComponent<GameRevolver>();
@@ -224,8 +226,8 @@ public static class Driver
 		return game == null || game.placeMy() == null ? new List<LGMCard>() : (game.placeMy() as LGMBuraPlace).m_hand.cards();
 	}
 
-	// one frame of the user: on his turn, a tap on the next card of a legal move, then the Turn button if the move is
-	// still open; a combination offered is laid
+	// one frame of the user: a moment after his turn comes, a tap on the next card of the shortest legal move, then the
+	// Turn button if the move is still open
 	public static void Play()
 	{
 		LGMBura game = Game();
@@ -233,18 +235,22 @@ public static class Driver
 		if (game == null || game.placeMy() == null || !GameRevolver.instance.IsMyTurn() || !touch.touchEnabled || touch.waitTime > 0)
 		{
 			s_taps = null;
+			s_turn = -1;
+			return;
+		}
+		if (s_turn < 0)
+		{
+			s_turn = Time.time;
+		}
+		if (Time.time - s_turn < 0.6f)
+		{
 			return;
 		}
 		List<LGMCard> hand = Hand();
-		if (touch.bCombination.interactable)
-		{
-			touch.bCombination.onClick.Invoke();
-			return;
-		}
 		bool laid = DeckController.instance.GetComponentsInChildren<CardController>().Any(c => hand.Contains(c.m_model));
 		if (s_taps == null || (s_taps.Count == 0 && !laid))
 		{
-			List<int> move = game.getAvail().FirstOrDefault(a => a.All(id => hand.Exists(c => c.m_id == id)));
+			List<int> move = game.getAvail().Where(a => a.All(id => hand.Exists(c => c.m_id == id))).OrderBy(a => a.Count).FirstOrDefault();
 			if (move == null)
 			{
 				return;

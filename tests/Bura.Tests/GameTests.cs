@@ -120,11 +120,44 @@ public class GameTests : IDisposable
 		m_other.Said("trick");
 		Assert.True(Host.Run(() => game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()) > 0 && GameRevolver.instance.IsMyTurn() && Shown(game)), "a trick shown");
 
-		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.bAgain.activeSelf; }, 120), "game end");
+		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.gameObject.activeSelf && GameRevolver.instance.result.bAgain.activeSelf; }, 90), "game end");
 		m_other.Said("game_end");
 		long other = long.Parse(m_other.Said("balance ").Substring(8));
 		Assert.True(Host.Run(() => Host.app.session().balance() != Start));
 		Assert.Equal(1000, Math.Abs(Host.app.session().balance() - Start));
 		Assert.Equal(2 * Start, Host.app.session().balance() + other);
+	}
+
+	[Fact]
+	public void SurrenderEndsTheGameLostForTheOneWhoGaveUp()
+	{
+		Begin("game-surrender");
+		MenuScript.instance.ButtonSurrender();
+		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");
+		m_other.Said("game_end");
+		Assert.Equal(Start + 1000, long.Parse(m_other.Said("balance " + (Start + 1000)).Substring(8)));
+		Assert.True(Host.Run(() => Host.app.session().balance() == Start - 1000));
+	}
+
+	[Fact]
+	public void ReconnectedUserGetsTheRunningGameBack()
+	{
+		LGMBura game = Begin("game-back");
+		Func<bool> trick = () => game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()) > 0;
+		Assert.True(Host.Run(() => { if (!trick()) Driver.Play(); return trick() && GameRevolver.instance.IsMyTurn(); }, 30), "a trick");
+		string table = game.placeAt(0).m_scoreRound + "|" + game.placeAt(1).m_scoreRound + "|" + string.Join(",", Ids(((LGMBuraPlace)game.placeMy()).m_hand));
+
+		UnityHost.SendApplicationPause(true);
+		Assert.True(Host.Run(() => !Host.app.session().isOpen()));
+		UnityHost.SendApplicationPause(false);
+		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "the game back");
+		game = Driver.Game();
+		Assert.Equal(table, game.placeAt(0).m_scoreRound + "|" + game.placeAt(1).m_scoreRound + "|" + string.Join(",", Ids(((LGMBuraPlace)game.placeMy()).m_hand)));
+		Assert.True(Host.Run(() => Ids(GameRevolver.instance.r_places[0].player.transform).SequenceEqual(Ids(((LGMBuraPlace)game.placeMy()).m_hand))), "shown again");
+
+		// the game goes on to its end
+		MenuScript.instance.ButtonSurrender();
+		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");
+		m_other.Said("game_end");
 	}
 }
