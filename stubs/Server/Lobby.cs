@@ -199,7 +199,7 @@ static class Lobby
 	// ---- the table's commands
 
 	// none -> <user id game_id game_version intention/>[<convention ../>]; the user waits at the table (waiter_add to
-	// the others)
+	// the others); intention 2 (to watch) at a full table open to watchers, else 1 (to sit)
 	static Reply ClientReady(Client c, Table t, Req q)
 	{
 		int uid = c.User.Id;
@@ -213,7 +213,7 @@ static class Lobby
 			Changed(t);
 		}
 		var reply = Reply.Ok(new XElement("user", new XAttribute("id", uid), new XAttribute("game_id", 80),
-			new XAttribute("game_version", "1.2"), new XAttribute("intention", 1)));
+			new XAttribute("game_version", "1.2"), new XAttribute("intention", t.Observe && t.Listed && !t.Places.Contains(0) && !t.Places.Contains(uid) ? 2 : 1)));
 		if (t.Convention != null) reply.Items.Add(new XElement(t.Convention));
 		return reply;
 	}

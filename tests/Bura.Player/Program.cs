@@ -1,6 +1,7 @@
 // The second player: the program as Unity runs it for the device, in the room lobby; it joins the table of the given
 // player the way the user does and plays by tapping its cards, and tells what it sees, a line each:
-// user <id>, seated <place> or watching, dealt <card ids>, trick <round score of each place>, game_end, balance <cents>.
+// user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
+// game_end, balance <cents>.
 // It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
 // Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id> [seconds]
 using System;
@@ -43,7 +44,8 @@ public static class Program
 			LGMBura game = Driver.Game();
 			if (game != null && game.m_places.Count > 0)
 			{
-				string role = game.placeMy() != null ? "seated " + game.placeMy().m_id : "watching";
+				string role = game.placeMy() != null ? "seated " + game.placeMy().m_id
+					: "watching " + string.Join(",", GameRevolver.instance.r_places.Select(s => s.GetComponent<PlayerAvatar>().userName.text));
 				if (role != s_role) Say(role);
 				s_role = role;
 				string hand = string.Join(",", Driver.Hand().Select(c => c.m_id));

@@ -109,6 +109,13 @@ public class GameTests : IDisposable
 		return true;
 	}
 
+	// the user gives up by the menu: the game ends
+	static void GiveUp()
+	{
+		MenuScript.instance.ButtonSurrender();
+		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");
+	}
+
 	[Fact]
 	public void TwoProgramsPlayAGameThroughTheServerToItsEnd()
 	{
@@ -132,8 +139,7 @@ public class GameTests : IDisposable
 	public void SurrenderEndsTheGameLostForTheOneWhoGaveUp()
 	{
 		Begin("game-surrender");
-		MenuScript.instance.ButtonSurrender();
-		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");
+		GiveUp();
 		m_other.Said("game_end");
 		Assert.Equal(Start + 1000, long.Parse(m_other.Said("balance " + (Start + 1000)).Substring(8)));
 		Assert.True(Host.Run(() => Host.app.session().balance() == Start - 1000));
@@ -156,8 +162,37 @@ public class GameTests : IDisposable
 		Assert.True(Host.Run(() => Ids(GameRevolver.instance.r_places[0].player.transform).SequenceEqual(Ids(((LGMBuraPlace)game.placeMy()).m_hand))), "shown again");
 
 		// the game goes on to its end
-		MenuScript.instance.ButtonSurrender();
-		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");
+		GiveUp();
 		m_other.Said("game_end");
+	}
+
+	// the table is full: a third user who opens it from the lobby watches the game
+	[Fact]
+	public void AThirdUserWatchesTheFullTable()
+	{
+		LGMBura game = Begin("game-watch");
+		Assert.True(Host.Run(() => Shown(game)), "the seats shown");
+		using (Player watcher = new Player("game-watch-third", Host.app.session().id()))
+		{
+			watcher.Said("watching " + string.Join(",", game.m_places.OrderBy(p => p.m_id).Select(p => ((LGMBuraPlace)p).m_user.m_user.m_nick)));
+			watcher.Said("trick");
+			watcher.Said("trick");
+			GiveUp();
+			watcher.Said("game_end");
+		}
+	}
+
+	// the menu's Exit: the game's model, seats and scene are gone and the room is back, where the user opens the table
+	// again (the server keeps the place: no request tells it) and gets the running game back
+	[Fact]
+	public void ExitLeavesTheTableAndTheLobbyOpensItAgain()
+	{
+		LGMBura game = Begin("game-exit");
+		MenuScript.instance.ButtonExit();
+		Assert.True(game.m_places.Count == 0 && GameRevolver.instance.r_places.Count == 0 && !UnityEngine.SceneManagement.SceneManager.GetSceneByName("GameScene").isLoaded);
+		Assert.True(Host.Run(() => GameLobby.instance != null && GameLobby.instance.gameObject.activeInHierarchy), "back in the room");
+		Assert.True(Host.Run(() => Driver.Join(Host.app.session().id()), 20), "the table listed");
+		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "the game back");
+		GiveUp();
 	}
 }

@@ -28,6 +28,7 @@ public LGMGameConvention()
 {
   m_name              = string.Empty;
   m_password          = string.Empty;
+  m_watch             = true;
 }
 
 public void loadConvention(LGData d)
