@@ -1,5 +1,6 @@
 // The stand-in for the game server: entry point. Takes the port, fills the command and HTTP route tables
-// from each area (Session, Contacts, Users, Awards, Web) and serves both protocols on 127.0.0.1:<port>.
+// from each area and serves both protocols on 127.0.0.1:<port>. With a process id after the port (a test host's),
+// it ends when that process ends.
 namespace StandIn;
 
 static class Program
@@ -10,8 +11,13 @@ static class Program
 	{
 		if (args.Length < 1 || !int.TryParse(args[0], out Port) || Port < 1 || Port > 65535)
 		{
-			Console.Error.WriteLine("usage: Server <port>");
+			Console.Error.WriteLine("usage: Server <port> [parent pid]");
 			return 2;
+		}
+		if (args.Length > 1)
+		{
+			var parent = System.Diagnostics.Process.GetProcessById(int.Parse(args[1]));
+			new Thread(() => { parent.WaitForExit(); Environment.Exit(0); }) { IsBackground = true }.Start();
 		}
 
 		Session.Register(Net.Commands);

@@ -36,10 +36,9 @@ public static class Host
 		port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Server.dll") + " " + port);
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Server.dll") + " " + port + " " + Environment.ProcessId);
 		info.RedirectStandardOutput = true;
 		s_server = Process.Start(info);
-		AppDomain.CurrentDomain.ProcessExit += (sender, e) => s_server.Kill();
 		Assert.StartsWith("listening", s_server.StandardOutput.ReadLine());
 		new Thread(() => s_server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
 		Environment.SetEnvironmentVariable("BURA_SERVER", "127.0.0.1:" + port);
