@@ -24,7 +24,7 @@ static class Program
 		Contacts.Register(Net.Commands);
 		Chat.Register(Net.Commands);
 		Lobby.Register(Net.Commands);
-		Table.Register();
+		Table.Register(Net.Routes);
 		Users.Register(Net.Commands);
 		Awards.Register(Net.Commands);
 		Web.Register(Net.Routes);

@@ -5,7 +5,8 @@
 // sender too), keeps the last save (save, load), counts votes (one passes when every player accepts; after a round_end
 // the server asks for round_begin) and, when a finish or surrender passes, pushes game_end with each player's result
 // and rating and moves the bets between the players' balances; then it offers the next game. Pushes go on the table's
-// path as each user knows it (/<handle>/<room>/0 for a user who made it).
+// path as each user knows it (/<handle>/<room>/0 for a user who made it). For hosts (tests) only:
+// GET /stand-in/shuffle?array=<i0,i1,..> makes that permutation the answer to the next shuffle.
 using System.Xml.Linq;
 
 namespace StandIn;
@@ -28,6 +29,7 @@ partial class Table
 	const int RatingStep = 10;
 	static readonly string[] Subjects = { "voting_miss", "player_drop", "place_drop", "draw", "surrender", "finish", "round_end" };
 	static readonly Dictionary<int, int> s_ratings = new();	// user id -> rating, one game
+	static int[] s_nextShuffle;								// the next shuffle's answer, set by a host
 
 	public HashSet<int> Zero = new();			// users who address the table as /<handle>/<room>/0
 	HashSet<int> m_ready = new();				// players who sent game_ready
@@ -42,8 +44,9 @@ partial class Table
 
 	public static int Rating(int uid) => s_ratings.GetValueOrDefault(uid);
 
-	public static void Register()
+	public static void Register(Dictionary<string, Func<HttpReq, HttpReply>> routes)
 	{
+		routes["/stand-in/shuffle"] = q => { s_nextShuffle = q.Query.Split('=', 2)[1].Split(',').Select(int.Parse).ToArray(); return HttpReply.Text(200, "ok"); };
 		Lobby.TableCommand("context", Context);
 		Lobby.TableCommand("waiter_to_watcher", WaiterToWatcher);
 		Lobby.TableCommand("watcher_to_player", WatcherToPlayer);
@@ -204,8 +207,9 @@ partial class Table
 	{
 		if (!t.Places.Contains(c.User.Id)) return Reply.Fail(ErrorNotYourPlace);
 		if (!t.Running) return Reply.Fail(ErrorNotRunning);
-		int[] deck = Enumerable.Range(0, int.TryParse(q.Attr("data", "size"), out int n) ? n : 0).ToArray();
-		Random.Shared.Shuffle(deck);
+		int[] deck = s_nextShuffle ?? Enumerable.Range(0, int.TryParse(q.Attr("data", "size"), out int n) ? n : 0).ToArray();
+		if (s_nextShuffle == null) Random.Shared.Shuffle(deck);
+		s_nextShuffle = null;
 		return Reply.Ok(new XElement("data", new XAttribute("array", string.Join(",", deck))));
 	}
 

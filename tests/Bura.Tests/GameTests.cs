@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
@@ -162,8 +163,29 @@ public class GameTests : IDisposable
 		Assert.True(Host.Run(() => Ids(GameRevolver.instance.r_places[0].player.transform).SequenceEqual(Ids(((LGMBuraPlace)game.placeMy()).m_hand))), "shown again");
 
 		// the game goes on to its end
-		GiveUp();
+		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.gameObject.activeSelf && GameRevolver.instance.result.bAgain.activeSelf; }, 90), "game end");
 		m_other.Said("game_end");
+	}
+
+	// the deck in its order (the server's next shuffle): the user holds the four highest hearts, trumps, and leads; the view
+	// offers the combination, the user lays it, the other answers it and both take the same trick
+	[Fact]
+	public void ACombinationLaidThroughTheViewIsPlayedAtBoth()
+	{
+		Host.StartServer();
+		using (HttpClient http = new HttpClient())
+		{
+			string url = "http://127.0.0.1:" + Host.port + "/stand-in/shuffle?array=" + string.Join(",", Enumerable.Range(0, 36));
+			Assert.True(http.Send(new HttpRequestMessage(HttpMethod.Get, url)).IsSuccessStatusCode);
+		}
+		LGMBura game = Begin("game-combo");
+		TouchScript touch = TouchScript.instance;
+		Assert.True(Host.Run(() => GameRevolver.instance.IsMyTurn() && touch.bCombination.interactable), "the combination offered");
+		touch.bCombination.onClick.Invoke();
+		string trick = m_other.Said("trick");
+		Assert.True(Host.Run(() => trick == "trick " + string.Join(",", game.m_places.Select(p => p.m_scoreRound))), trick);
+		Assert.Equal(8, game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()));
+		GiveUp();
 	}
 
 	// the table is full: a third user who opens it from the lobby watches the game
