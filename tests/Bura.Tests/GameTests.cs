@@ -13,6 +13,7 @@ using SELSALIO.Common;
 using SELSALIO.Game.Bura;
 using SELSALIO.Game.Bura.Place;
 using SELSALIO.Game.Common.Card;
+using SELSALIO.Game.Common.Place;
 using Xunit;
 
 public class GameTests : IDisposable
@@ -196,9 +197,28 @@ public class GameTests : IDisposable
 		Assert.True(Host.Run(() => Shown(game)), "the seats shown");
 		using (Player watcher = new Player("game-watch-third", Host.app.session().id()))
 		{
+			int third = int.Parse(watcher.Said("user ").Substring(5));
 			watcher.Said("watching " + string.Join(",", game.m_places.OrderBy(p => p.m_id).Select(p => ((LGMBuraPlace)p).m_user.m_user.m_nick)));
 			watcher.Said("trick");
 			watcher.Said("trick");
+
+			// the timers a player answers to the watcher's ask may be behind a move (here: the other to play); they are the
+			// watcher's, and the players' turn stays as it is
+			Assert.True(Host.Run(() => GameRevolver.instance.IsMyTurn(), 30), "my turn");
+			LGData timers = LGData.lgData("TimerSet");
+			timers.attrAddInt("id", third);
+			foreach (LGMGamePlace place in game.m_places)
+			{
+				LGData timer = LGData.lgData("timer");
+				timer.attrAddInt("place", place.m_id);
+				timer.attrAddInt("gt", 60);
+				timer.attrAddInt("tt", 20);
+				timer.attrAddInt("state", place == game.placeMy() ? 0 : 1);
+				timers.nodeAdd(timer);
+			}
+			((LGABura)game.m_adapterHelper).gameSendAll(timers);
+			Host.Run(() => false, 1);
+			Assert.True(GameRevolver.instance.IsMyTurn());
 			GiveUp();
 			watcher.Said("game_end");
 		}

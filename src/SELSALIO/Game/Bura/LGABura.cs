@@ -272,6 +272,7 @@ namespace SELSALIO.Game.Bura
 				if(m_joinType == (int)LGAJoinType.LGAJoinTypeOption)
 				{
 					LGData answer = LGData.lgData("TimerSet");
+					answer.attrAddInt("id", data.attrInt("id"));
 					
 					foreach (LGMGamePlace lmPlace in m_model.m_places)
 					{
@@ -295,7 +296,7 @@ namespace SELSALIO.Game.Bura
 			}
 			else if(data.name() == "TimerSet")
 			{
-				if(m_state != (int)LGABuraState.LGABuraStateBidding)
+				if(m_state != (int)LGABuraState.LGABuraStateBidding || data.attrInt("id") != m_myId)
 				{
 					return null;
 				}
