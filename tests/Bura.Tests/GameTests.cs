@@ -204,7 +204,7 @@ public class GameTests : IDisposable
 
 			// the timers a player answers to the watcher's ask may be behind a move (here: the other to play); they are the
 			// watcher's, and the players' turn stays as it is
-			Assert.True(Host.Run(() => GameRevolver.instance.IsMyTurn(), 30), "my turn");
+			Assert.True(Host.Run(() => GameRevolver.instance.IsMyTurn() && !DeckController.instance.GetComponentsInChildren<CardController>().Any(c => Driver.Hand().Contains(c.m_model)), 30), "my turn");
 			LGData timers = LGData.lgData("TimerSet");
 			timers.attrAddInt("id", third);
 			foreach (LGMGamePlace place in game.m_places)
