@@ -142,9 +142,17 @@ public class LobbyTests
 		Assert.Empty(collection.m_tables);
 
 		using (Raw maker = new Raw("lobby-live-maker"))
+		using (Raw second = new Raw("lobby-live-second"))
+		using (Raw third = new Raw("lobby-live-third"))
 		{
 			maker.Make(2, 5000, sit: true);
 			Assert.True(Host.Run(() => collection.m_tables.Count == 1));
+			// two tables made at once: their room updates come in one frame
+			second.Make(3, 1000);
+			third.Make(4, 2500);
+			System.Threading.Thread.Sleep(300);
+			Assert.True(Host.Run(() => collection.m_tables.Count == 3));
+			Assert.All(collection.places, p => Assert.True(p.childCount <= 1));
 			LGMTable table = collection.m_tables[0];
 			OnlineTable cell = collection.places[0].GetComponentInChildren<OnlineTable>();
 			Assert.Equal("50", cell.tCash.text);

@@ -1,6 +1,6 @@
 // Stand-in for NGUI's NGUITools helpers: AddChild (an instance of a prefab under a parent, at the parent's origin,
 // keeping the instance's "(Clone)" name), AddWidget (a new child holding a widget of the given type),
-// AddMissingComponent and Destroy.
+// AddMissingComponent and Destroy (a GameObject leaves its parent at once, and is destroyed at the frame's end).
 using UnityEngine;
 
 public static class NGUITools
@@ -31,7 +31,10 @@ public static class NGUITools
 
 	public static void Destroy(Object obj)
 	{
-		if (obj != null)
-			Object.Destroy(obj);
+		if (obj == null)
+			return;
+		if (obj is GameObject)
+			((GameObject)obj).transform.parent = null;
+		Object.Destroy(obj);
 	}
 }
