@@ -32,6 +32,13 @@ public class GameGUI : MonoBehaviour
 	public static bool localGame;
 	public Mode currentMode;
 
+	// the game against bots, in the mode of the menu's button (0 EASY, 1 HARD)
+	public void ButtonLocalGame(int mode)
+	{
+		localGame = true;
+		currentMode = (Mode)mode;
+	}
+
 	public RVBank bank;
 
 	// the bank screen over the lobby

@@ -36,8 +36,7 @@ public class LocalGameTests : IDisposable
 		UnityEngine.Random.InitState(seed);
 
 		GameObject root = new GameObject("Root");
-		GameGUI.localGame = true;
-		root.AddComponent<GameGUI>().currentMode = mode;
+		root.AddComponent<GameGUI>().ButtonLocalGame((int)mode);
 		next = Child(Child(Child(Child(new GameObject("GUI Camera"), "Canvas"), "GUI"), "BottomFrame"), "ButtonMakeTurn").AddComponent<Button>();
 		GameObject button = new GameObject("ButtonCombine") { tag = "ButtonCombine" };
 		combine = button.AddComponent<Button>();
