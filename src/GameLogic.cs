@@ -46,19 +46,14 @@ public class GameLogic : NetworkBehaviour {
 		}
 	}
 
-	// the answer takes the trick if each card beats the card of the winner so far; else the player passes
+	// the answer takes the trick if its cards pair one to one with the cards of the winner so far, each beating its own; else the player passes
 	void CheckCards (int player) {
 		LocalGameController gc = LocalGameController.instance;
 		TouchControls tc = TouchControls.instance;
 		GameSlotController gsc = GameSlotController.instance;
 		int first = gsc.FirstSlot(player);
 		int target = gsc.FirstSlot(gc.winner);
-		tc.pass = false;
-		for (int k = 0; k < gsc.cardCount; k++) {
-			if (!Beats(tc.targets.GetChild(first + k).GetChild(0).name, tc.targets.GetChild(target + k).GetChild(0).name)) {
-				tc.pass = true;
-			}
-		}
+		tc.pass = !Pairs(first, target, 0, 0);
 		if (tc.pass) {
 			for (int k = 0; k < gsc.cardCount; k++) {
 				tc.targets.GetChild(first + k).GetChild(0).GetComponent<GameCardController>().DisableCard(true);
@@ -69,6 +64,18 @@ public class GameLogic : NetworkBehaviour {
 		if (GameGUI.localGame) {
 			BotController.instance.pass = (first - gsc.FirstSlot(gc.winner)) / 4;
 		}
+	}
+
+	// the cards from slot first + k on pair with the cards of the slots from target not yet used
+	bool Pairs (int first, int target, int k, int used) {
+		Transform slots = TouchControls.instance.targets;
+		for (int t = 0; t < GameSlotController.instance.cardCount; t++) {
+			if ((used & 1 << t) == 0 && Beats(slots.GetChild(first + k).GetChild(0).name, slots.GetChild(target + t).GetChild(0).name)
+				&& (k + 1 == GameSlotController.instance.cardCount || Pairs(first, target, k + 1, used | 1 << t))) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	[ClientRpc]

@@ -318,6 +318,29 @@ public class LocalGameTests : IDisposable
 	}
 
 	[Fact]
+	public void AnswerClickedStrongestFirstTakesTheTrick()
+	{
+		Table(2, GameGUI.Mode.HARD, 5);
+		gc.ButtonStart(2);
+		Assert.True(Run(() => gc.trumpCard != null));
+		Assert.Equal("Diamond", gc.trumpCard);
+		Give(0, "c_Diamond_10", "c_Club_10", "c_Spade_6", "c_Heart_7");
+		Give(1, "c_Club_A", "c_Club_J", "c_Spade_7", "c_Heart_8");
+		Assert.True(Run(() => gc.startGame));
+
+		Click(FindCard("c_Spade_6"));
+		Assert.True(Run(() => tc.turnCardsCount == 1));
+		next.onClick.Invoke();
+		Assert.True(Run(() => tc.startPlayer == 1 && !gc.newTurn && tc.nextPlayer == 0));
+		Assert.Equal(new[] { "c_Club_J", "c_Club_A" }, Desk().Take(2));
+		Click(FindCard("c_Diamond_10"));
+		UnityHost.Step();
+		Click(FindCard("c_Club_10"));
+		Assert.True(Run(() => tc.startPlayer == 0 && gc.newTurn));
+		Assert.Equal(4, piles.GetChild(0).childCount);
+	}
+
+	[Fact]
 	public void CombinationOfAnEarlierDealIsNotReportedAgain()
 	{
 		Table(2, GameGUI.Mode.EASY, 1);
