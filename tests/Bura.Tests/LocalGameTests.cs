@@ -36,8 +36,7 @@ public class LocalGameTests : IDisposable
 		UnityEngine.Random.InitState(seed);
 
 		GameObject root = new GameObject("Root");
-		GameGUI.localGame = true;
-		root.AddComponent<GameGUI>().currentMode = mode;
+		root.AddComponent<GameGUI>().ButtonLocalGame((int)mode);
 		next = Child(Child(Child(Child(new GameObject("GUI Camera"), "Canvas"), "GUI"), "BottomFrame"), "ButtonMakeTurn").AddComponent<Button>();
 		GameObject button = new GameObject("ButtonCombine") { tag = "ButtonCombine" };
 		combine = button.AddComponent<Button>();
@@ -316,6 +315,29 @@ public class LocalGameTests : IDisposable
 		Assert.Equal(new[] { 0, 40 + 11 + 11 }, gui.points.Take(2));
 		Assert.Equal(4, Hand(0).childCount);
 		Assert.Equal(4, Hand(1).childCount);
+	}
+
+	[Fact]
+	public void AnswerClickedStrongestFirstTakesTheTrick()
+	{
+		Table(2, GameGUI.Mode.HARD, 5);
+		gc.ButtonStart(2);
+		Assert.True(Run(() => gc.trumpCard != null));
+		Assert.Equal("Diamond", gc.trumpCard);
+		Give(0, "c_Diamond_10", "c_Club_10", "c_Spade_6", "c_Heart_7");
+		Give(1, "c_Club_A", "c_Club_J", "c_Spade_7", "c_Heart_8");
+		Assert.True(Run(() => gc.startGame));
+
+		Click(FindCard("c_Spade_6"));
+		Assert.True(Run(() => tc.turnCardsCount == 1));
+		next.onClick.Invoke();
+		Assert.True(Run(() => tc.startPlayer == 1 && !gc.newTurn && tc.nextPlayer == 0));
+		Assert.Equal(new[] { "c_Club_J", "c_Club_A" }, Desk().Take(2));
+		Click(FindCard("c_Diamond_10"));
+		UnityHost.Step();
+		Click(FindCard("c_Club_10"));
+		Assert.True(Run(() => tc.startPlayer == 0 && gc.newTurn));
+		Assert.Equal(4, piles.GetChild(0).childCount);
 	}
 
 	[Fact]
