@@ -5,8 +5,9 @@
 // A table's own commands come on <table path>/<name>; its creator addresses it as /<handle>/<room>/0 (the client keeps
 // id 0 for the table it makes). They are answered from the table commands (TableCommand): client_ready (a new table
 // on id 0, else the user waits at the table), apply_convention (the creator's rules: the table opens in the lobby)
-// and waiter_to_player (a place); the table's other commands and its table_update pushes are in Table.cs. A user is
-// at one table at a time and leaves it with the last connection.
+// and waiter_to_player (a place); the table's other commands and its table_update pushes are in Table.cs. A
+// tournament's table is made with the tournaments' rules when its players accept their invitation (Tournament.cs). A
+// user is at one table at a time and leaves it with the last connection.
 using System.Xml.Linq;
 
 namespace StandIn;
@@ -107,13 +108,17 @@ static class Lobby
 		if (c.User == null) return Reply.Fail(Session.ErrorLogon);
 		Table t = Tables.Values.LastOrDefault(x => x.Creator == c.User.Id && x.Handle == room.Handle && x.Room == room.Id);
 		if (name == "client_ready" && (t == null || !t.Has(c.User.Id)))
-		{
-			t = new Table { Id = ++s_lastTable, Handle = room.Handle, Room = room.Id, Creator = c.User.Id };
-			Tables[t.Id] = t;
-			foreach (var n in s_commands.Keys) Route(t, n);
-		}
+			t = Add(new Table { Id = ++s_lastTable, Handle = room.Handle, Room = room.Id, Creator = c.User.Id });
 		else if (t == null) return Reply.Fail(ErrorTableJoin);
 		return s_commands[name](c, t, q);
+	}
+
+	// a new table in the table area, with its commands
+	public static Table Add(Table t)
+	{
+		Tables[t.Id] = t;
+		foreach (var n in s_commands.Keys) Route(t, n);
+		return t;
 	}
 
 	// ---- rooms
@@ -224,7 +229,14 @@ static class Lobby
 		var cv = q.Child("convention");
 		int places = (int?)cv?.Attribute("places") ?? 0;
 		if (t.Creator != c.User.Id || t.Listed || !PlaceCounts.Contains(places)) return Reply.Fail(ErrorTableCreate);
-		t.Places = new int[places];
+		Apply(t, cv);
+		return Reply.Ok(new XElement(cv));
+	}
+
+	// the rules of the convention at the table: it opens in the lobby
+	public static void Apply(Table t, XElement cv)
+	{
+		t.Places = new int[(int)cv.Attribute("places")];
 		t.ChipPrice = (int?)cv.Attribute("chpr") ?? 0;
 		t.ChipCount = (int?)cv.Attribute("chcn") ?? 1;
 		t.Bet = (int?)cv.Attribute("bet") ?? t.ChipPrice * t.ChipCount;
@@ -237,7 +249,6 @@ static class Lobby
 		t.Convention = new XElement(cv);
 		Tell(t, "table_add");
 		Tell(t, "table_set");
-		return Reply.Ok(new XElement(cv));
 	}
 
 	// <place pid/> (-1: any free place) -> <user id rating_total rating_game/>; table_update waiter_del + player_add to

@@ -4,8 +4,10 @@
 // v3_exchange.php: a ticket bought for points (the balance is charged) and refunded; action.php: the answer to a
 // tournament invitation and the start of its game. The user is found by the session key sent. A tournament starts at
 // its time (a Sit & Go when its places are taken): its players are seated by twos and invited (/lobby/table_invite);
-// when both accept they are sent to the table (/lobby/table_join); a decline or a game's result ends the game, and with
-// it the round and the tournament (/lobby/trn_game_result, trn_round_result, trn_tournament_result).
+// when both accept, their table is made in the lobby with the rules of the data file's <convention> and they are sent
+// to it (/lobby/table_join), where the game is played as at any table; a decline or the game's result (gameresult, from
+// the table's game_end) ends the game, and with it the round and the tournament (/lobby/trn_game_result,
+// trn_round_result, trn_tournament_result).
 using System.Globalization;
 using System.Xml.Linq;
 
@@ -51,7 +53,7 @@ static class Tournament
 	static readonly List<Ticket> s_tickets = new();
 	static readonly HashSet<int> s_gifted = new();
 	static readonly Dictionary<int, Order> s_orders = new();
-	static XElement s_gift;
+	static XElement s_gift, s_convention;
 	static int s_lastTicket = 70000, s_lastOrder, s_lastTable = 1000;
 
 	public static void Register(Dictionary<string, Func<HttpReq, HttpReply>> t)
@@ -60,6 +62,7 @@ static class Tournament
 		foreach (var x in data.Element("bank").Elements("ticket"))
 			s_prices[(string)x.Attribute("type")] = (long)x.Attribute("points");
 		s_gift = data.Element("gift");
+		s_convention = data.Element("convention");
 		DateTime now = DateTime.UtcNow;
 		foreach (var x in data.Elements("tournament"))
 		{
@@ -178,6 +181,7 @@ static class Tournament
 				order.Accepted.Add(u.Id);
 				if (order.Accepted.Count == order.Users.Length)
 				{
+					Lobby.Apply(Lobby.Add(new Table { Id = order.Table, Handle = Handle, Room = 1 }), s_convention);
 					var table = new XElement("table", new XAttribute("handle", Handle), new XAttribute("room", 1), new XAttribute("id", order.Table));
 					Push(order.Users, "/lobby/table_join", OrderXml(order, table));
 				}
@@ -287,8 +291,7 @@ static class Tournament
 			var order = new Order { Id = ++s_lastOrder, Table = ++s_lastTable, Trn = trn, Users = new[] { trn.Seated[i], trn.Seated[i + 1] } };
 			s_orders[order.Id] = order;
 			var table = new XElement("table", new XAttribute("handle", Handle), new XAttribute("room", 1), new XAttribute("id", order.Table),
-				new XAttribute("users", string.Join(",", order.Users)),
-				new XElement("convention", new XAttribute("chpr", 0), new XAttribute("chcn", 1)));
+				new XAttribute("users", string.Join(",", order.Users)), s_convention);
 			Push(order.Users, "/lobby/table_invite", OrderXml(order, table));
 		}
 		if (trn.Seated.Count % 2 == 1)

@@ -1,7 +1,7 @@
 // Unity's part for the program, shared by the tests and the second player: the root objects, the Revolver game's prefab
 // (Prefab/Revolver/Root: the game view, two seats with their hands and piles, the table slots, the trump, the menus)
-// and scene (GameScene: the 36 cards), the room lobby, and a user who joins a table from the lobby and plays by
-// tapping the cards of a legal move.
+// and scene (GameScene: the 36 cards; GameTournament at a tournament's table), the room lobby, the tournament
+// invitation, and a user who joins a table from the lobby or a tournament and plays by tapping the cards of a legal move.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -74,6 +74,7 @@ public static class Driver
 	{
 		UnityHost.RegisterResource("Prefab/Revolver/Root", Root());
 		UnityHost.RegisterScene("GameScene", () => Deck());
+		UnityHost.RegisterScene("GameTournament", () => Deck());
 		UnityHost.RegisterResource("Skins/phone/sd/img/flags/c0", new Texture2D(16, 11));
 	}
 
@@ -91,7 +92,9 @@ public static class Driver
 		touch.bTurn = Add<Button>(root, "Turn");
 		touch.bCombination = Add<Button>(root, "Combination");
 		touch.bTurn.interactable = touch.bCombination.interactable = false;
-		root.AddComponent<MenuScript>().bSurrender = Add<Button>(root, "Surrender");
+		MenuScript menu = root.AddComponent<MenuScript>();
+		menu.bSurrender = Add<Button>(root, "Surrender");
+		menu.confirmPanel = Child(root, "Confirm");
 
 		GameRevolver revolver = root.AddComponent<GameRevolver>();
 		revolver.tCard = Add<TrumpCard>(root, "Trump");
@@ -196,6 +199,44 @@ public static class Driver
 		lobby.AddComponent<RVQuick>();
 		lobby.SetActive(true);
 		return collection;
+	}
+
+	// the tournament's invitation and info panels as the scene has them (hidden), with the prefab of a player invited
+	public static LGTournament Tournament()
+	{
+		GameObject root = new GameObject("Tournament");
+		LGTournament trn = root.AddComponent<LGTournament>();
+		trn.tournamentOrder = Child(root, "Order");
+		trn.tournamentOrder.SetActive(false);
+		trn.tournamentInfo = Child(root, "Info");
+		trn.tournamentInfo.SetActive(false);
+		trn.tournamentInfoTitle = Add<Text>(root, "InfoTitle");
+		trn.tournamentInfoDesc = Add<Text>(root, "InfoDesc");
+		trn.acceptText = Add<Text>(root, "Accept");
+		trn.bAccept = Add<Button>(root, "ButtonAccept");
+		trn.bDecine = Add<Button>(root, "ButtonDecline");
+		trn.tTournament = Add<Text>(root, "Name");
+		trn.tTour = Add<Text>(root, "Round");
+		trn.tInfoTour = Add<Text>(root, "Descr");
+		trn.content = Child(root, "Players").transform;
+		TournamentPlayerOrder player = Add<TournamentPlayerOrder>(root, "Player");
+		player.userName = player.gameObject.AddComponent<Text>();
+		player.ready = Child(player.gameObject, "Ready");
+		player.loader = Child(player.gameObject, "Loader");
+		trn.playerPrefab = player.gameObject;
+		return trn;
+	}
+
+	// the user buys a ticket of 500 points to the tournament, as the tournaments screen does
+	public static void Ticket(int tournament)
+	{
+		LGData data = LGData.lgData("data");
+		data.nodeAdd("user");
+		data.attrAdd("user.key", LGApplication.app().session().key());
+		data.attrAdd("user.cm", "exchange");
+		data.attrAdd("user.service", "ticket-500");
+		data.attrAdd("user.tournament_id", tournament);
+		LGApplication.app().session().urlSend("https://cgi.cardhub.example/tools/v3_exchange.php", data, e => { });
 	}
 
 	// the user chooses the table of the player in the lobby and joins it; false while the table is not shown

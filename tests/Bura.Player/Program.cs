@@ -1,9 +1,10 @@
 // The second player: the program as Unity runs it for the device, in the room lobby; it joins the table of the given
-// player the way the user does and plays by tapping its cards, and tells what it sees, a line each:
+// player the way the user does, or takes a ticket to the given tournament and accepts its invitation, and plays by
+// tapping its cards, and tells what it sees, a line each:
 // user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
-// game_end, balance <cents>.
+// game_end, balance <cents>, info <the tournament's info panel: title: text>.
 // It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
-// Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id> [seconds]
+// Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id>|tournament=<id> [seconds]
 using System;
 using System.Linq;
 using System.Threading;
@@ -23,7 +24,6 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		int player = int.Parse(args[1]);
 		double seconds = args.Length > 2 ? double.Parse(args[2]) : 120;
 		string input = null;
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) input = l; input = "quit"; }) { IsBackground = true }.Start();
@@ -34,9 +34,17 @@ public static class Program
 		Driver.Run(() => app.session().isOpen(), 20);
 		Say("user " + app.session().id());
 		Driver.Lobby();
-		Driver.Run(() => Driver.Join(player), 20);
+		LGTournament trn = null;
+		if (args[1].StartsWith("tournament="))
+		{
+			trn = Driver.Tournament();
+			Driver.Run(() => GameGUI.instance.tournament == trn);
+			Driver.Ticket(int.Parse(args[1].Substring(11)));
+		}
+		else
+			Driver.Run(() => Driver.Join(int.Parse(args[1])), 20);
 
-		string dealt = "", tricks = "", balance = "";
+		string dealt = "", tricks = "", balance = "", info = "";
 		bool ended = false;
 		Driver.Run(() =>
 		{
@@ -61,6 +69,10 @@ public static class Program
 			string b = "balance " + app.session().balance();
 			if (b != balance) Say(b);
 			balance = b;
+			if (trn != null && trn.tournamentOrder.activeSelf && trn.bAccept.interactable) trn.ButtonAccept();
+			string i = trn != null && trn.tournamentInfo.activeSelf ? "info " + trn.tournamentInfoTitle.text + ": " + trn.tournamentInfoDesc.text : "";
+			if (i != info && i != "") Say(i);
+			info = i;
 			if (input == "exit") MenuScript.instance.ButtonExit();
 			if (input == "exit") input = null;
 			return input == "quit";

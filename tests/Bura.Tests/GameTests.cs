@@ -19,14 +19,14 @@ using Xunit;
 public class GameTests : IDisposable
 {
 	// the other program and the lines it says
-	class Player : IDisposable
+	internal class Player : IDisposable
 	{
 		readonly Process m_process;
 		public readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
-		public Player(string device, int table)
+		public Player(string device, object join)
 		{
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Bura.Player.dll") + " " + device + " " + table);
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Bura.Player.dll") + " " + device + " " + join);
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardInput = true;
 			m_process = Process.Start(info);
@@ -112,7 +112,7 @@ public class GameTests : IDisposable
 	}
 
 	// the user gives up by the menu: the game ends
-	static void GiveUp()
+	internal static void GiveUp()
 	{
 		MenuScript.instance.ButtonSurrender();
 		Assert.True(Host.Run(() => GameRevolver.instance.result.gameObject.activeSelf), "game end");

@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -167,60 +165,46 @@ public class TournamentTests
 		Assert.Equal("1", GameGUI.instance.tickets.text);
 	}
 
-	// <data><user key cm ../><order ../></data> posted to the tournament's tools; the answer
-	static string Post(string tool, string key, string cm, XAttribute[] user, XElement order = null)
-	{
-		XElement data = new XElement("data", new XElement("user", new XAttribute("key", key), new XAttribute("cm", cm), user), order);
-		using (HttpClient http = new HttpClient())
-			return http.PostAsync("http://127.0.0.1:" + Host.port + "/tools/" + tool, new StringContent(data.ToString())).Result.Content.ReadAsStringAsync().Result;
-	}
-
+	// both programs take a ticket to the two-player Sit & Go; the invitation is accepted here when its time runs out, the
+	// game is played at the tournament's table, and the one who gives up loses it, the round, the tournament and the bet
 	[Fact]
-	public void InvitationIsAcceptedWhenItsTimeRunsOut()
+	public void TournamentGameIsPlayedAtItsTableAndItsResultsReachBoth()
 	{
-		Host.Start("tour-invite");
+		Host.Start("tour-game");
+		Driver.RegisterRevolver();
+		Driver.Lobby();
 		Time.captureFramerate = 10;
-		LGTournament trn = Add<LGTournament>("Tournament");
-		trn.tournamentOrder = new GameObject("Order");
-		trn.tournamentInfo = new GameObject("Info");
-		trn.tournamentInfoTitle = Add<Text>("InfoTitle");
-		trn.tournamentInfoDesc = Add<Text>("InfoDesc");
-		trn.acceptText = Add<Text>("Accept");
-		trn.bAccept = Add<Button>("ButtonAccept");
-		trn.bDecine = Add<Button>("ButtonDecline");
-		trn.tTournament = Add<Text>("Name");
-		trn.tTour = Add<Text>("Round");
-		trn.tInfoTour = Add<Text>("Descr");
-		trn.content = new GameObject("Players").transform;
-		TournamentPlayerOrder player = Add<TournamentPlayerOrder>("Player");
-		player.userName = player.gameObject.AddComponent<Text>();
-		player.ready = new GameObject("Ready");
-		player.loader = new GameObject("Loader");
-		trn.playerPrefab = player.gameObject;
-		RawUser other = new RawUser("tour-invite-b");
-		XElement session = other.send("/session/open", new XElement("user", new XAttribute("guest", 1), new XAttribute("vendor", "tour-invite-b")));
-		string key = (string)session.Element("session").Attribute("key");
+		LGTournament trn = Driver.Tournament();
 		Host.Run(() => GameGUI.instance.tournament == trn);
+		Driver.Ticket(204);
+		using (GameTests.Player other = new GameTests.Player("tour-game-b", "tournament=204"))
+		{
+			int id = int.Parse(other.Said("user ").Substring(5));
+			Assert.True(Host.Run(() => trn.tournamentOrder.activeSelf, 30), "invited");
+			float invited = Time.time;
+			Assert.True(Host.Run(() => trn.tTour.text == "1 из 1"), "its round");
+			Assert.Equal("Быстрый Sit & Go", trn.tTournament.text);
+			TournamentPlayerOrder me = trn.content.Find("Player_" + Host.app.session().id()).GetComponent<TournamentPlayerOrder>();
+			Assert.True(me.loader.activeSelf);
+			Assert.StartsWith("Согласиться (2", trn.acceptText.text);
 
-		// the second ticket to the two-player Sit & Go starts it: both are invited to one table
-		foreach (string k in new[] { Host.app.session().key(), key })
-			Assert.Contains("<ticket", Post("v3_exchange.php", k, "exchange", new[] { new XAttribute("service", "ticket-500"), new XAttribute("tournament_id", 204) }));
-		Assert.True(Host.Run(() => trn.tournamentOrder.activeSelf && trn.tTour.text == "1 из 1"), "invited");
-		float invited = Time.time;
-		Assert.Equal("Быстрый Sit & Go", trn.tTournament.text);
-		TournamentPlayerOrder me = trn.content.Find("Player_" + Host.app.session().id()).GetComponent<TournamentPlayerOrder>();
-		Assert.True(me.loader.activeSelf);
-		Assert.StartsWith("Согласиться (2", trn.acceptText.text);
+			// 30 seconds on, the program accepts by itself (the other has accepted) and both are sent to the table
+			Assert.True(Host.Run(() => !trn.bAccept.interactable), "accepted");
+			Assert.InRange(Time.time - invited, 28f, 31f);
+			Assert.Equal("Согласиться", trn.acceptText.text);
+			Time.captureFramerate = 0;
+			Assert.True(Host.Run(() => me.ready.activeSelf && Driver.Hand().Count > 0, 20), "dealt");
+			Assert.True(!trn.tournamentOrder.activeSelf && GameGUI.isTournament);
+			Assert.Equal(1000, LGSGame.table.m_bet);
+			other.Said("dealt");
+			GameTests.GiveUp();
 
-		// 30 seconds on, the program accepts by itself; the other accepts too and the program is sent to the table
-		Assert.True(Host.Run(() => me.ready.activeSelf), "accepted");
-		Assert.InRange(Time.time - invited, 28f, 31f);
-		Assert.Equal("Согласиться", trn.acceptText.text);
-		XElement order = other.pushed("/lobby/table_invite")[0].Element("order");
-		Post("action.php", key, "gameinvite", null, new XElement("order", new XAttribute("id", (string)order.Attribute("id")), new XAttribute("action", "accept")));
-		Assert.True(Host.Run(() => !trn.tournamentOrder.activeSelf), "sent to the table");
-		Assert.True(GameGUI.isTournament);
+			string won = "Игроки <b>" + Host.app.storage().userFind(id).m_nick + "</b> выиграли турнир";
+			Assert.True(Host.Run(() => trn.tournamentInfoDesc.text == won), "the tournament's result");
+			other.Said("balance 51000");
+			other.Said("info Результаты турнира: " + won);
+			Assert.True(Host.Run(() => Host.app.session().balance() == 49000));
+		}
 		GameGUI.isTournament = false;
-		Assert.Equal("/bkozel2/1/" + order.Element("table").Attribute("id").Value, LGSGame.table.m_path);
 	}
 }
