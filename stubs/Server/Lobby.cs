@@ -6,7 +6,8 @@
 // id 0 for the table it makes). They are answered from the table commands (TableCommand): client_ready (a new table
 // on id 0, else the user waits at the table), apply_convention (the creator's rules: the table opens in the lobby)
 // and waiter_to_player (a place); the table's other commands and its table_update pushes are in Table.cs. A user is
-// at one table at a time and leaves it with the last connection.
+// at one table at a time and leaves it with the last connection, or when the lobby is open again (room_enter,
+// room_info2: the user has left the table by the game's Exit).
 using System.Xml.Linq;
 
 namespace StandIn;
@@ -131,6 +132,7 @@ static class Lobby
 		var r = Find(q);
 		if (r == null) return Reply.Fail(ErrorNotImplementedGame);
 		if (!r.Clients.Contains(c)) r.Clients.Add(c);
+		Leave(c.User.Id);
 		return Reply.Ok(new XElement("tables", TableNodes(r)));
 	}
 
@@ -141,6 +143,7 @@ static class Lobby
 		var r = Find(q);
 		if (r == null) return Reply.Fail(ErrorNotImplementedGame);
 		if (!r.Clients.Contains(c)) r.Clients.Add(c);
+		Leave(c.User.Id);
 		return Reply.Ok(new XElement("room", new XAttribute("id", r.Id), new XAttribute("handle", r.Handle),
 			new XElement("tables", TableNodes(r))));
 	}

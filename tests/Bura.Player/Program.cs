@@ -1,7 +1,7 @@
 // The second player: the program as Unity runs it for the device, in the room lobby; it joins the table of the given
 // player the way the user does and plays by tapping its cards, and tells what it sees, a line each:
 // user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
-// game_end, balance <cents>.
+// game_end, balance <cents>, players <the ids of its table's players>.
 // It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
 // Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id> [seconds]
 using System;
@@ -36,7 +36,7 @@ public static class Program
 		Driver.Lobby();
 		Driver.Run(() => Driver.Join(player), 20);
 
-		string dealt = "", tricks = "", balance = "";
+		string dealt = "", tricks = "", balance = "", players = "";
 		bool ended = false;
 		Driver.Run(() =>
 		{
@@ -61,6 +61,9 @@ public static class Program
 			string b = "balance " + app.session().balance();
 			if (b != balance) Say(b);
 			balance = b;
+			string p = "players " + string.Join(",", LGSGame.table.m_players.Select(u => u.m_id));
+			if (p != players) Say(p);
+			players = p;
 			if (input == "exit") MenuScript.instance.ButtonExit();
 			if (input == "exit") input = null;
 			return input == "quit";

@@ -60,15 +60,15 @@ public class GameSceneTests
 		Host.Start("game-join");
 		UnityHost.RegisterResource("Prefab/Revolver/Root", new GameObject("Root"));
 		RawUser other = new RawUser("game-join-other");
+		other.send("/lobby/room_enter", new XElement("room", new XAttribute("id", 5), new XAttribute("handle", "bura")));
 		other.send("/bura/5/0/client_ready", null);
 		other.send("/bura/5/0/apply_convention", new XElement("convention", new XAttribute("places", 2), new XAttribute("chpr", 100),
 			new XAttribute("chcn", 1), new XAttribute("ttm", 20), new XAttribute("rtm", 60), new XAttribute("maxscore", 12)));
 		other.send("/bura/5/0/context", null);
 		other.send("/bura/5/0/waiter_to_player", new XElement("place", new XAttribute("pid", -1)));
-		XElement tables = other.send("/lobby/room_enter", new XElement("room", new XAttribute("id", 5), new XAttribute("handle", "bura")));
 
 		new LGSGame();
-		LGSGame.table = new LGMTable("bura", 5, tables.Element("tables").Elements().Max(t => (int)t.Attribute("id")));
+		LGSGame.table = new LGMTable("bura", 5, (int)other.pushed("/bura/5/room_update")[0].Element("table_add").Element("table").Attribute("id"));
 		int me = Host.app.session().id();
 		Assert.True(Host.Run(() => other.pushed("/bura/5/0/table_update").Any(p => (string)p.Element("player_add")?.Element("user").Attribute("id") == me.ToString())), "seated");
 		Assert.True(Host.Run(() => LGSGame.table.playerByPlaceId(2) != null && LGSGame.table.playerByPlaceId(2).m_id == me), "seated here");

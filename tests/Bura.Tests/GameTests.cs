@@ -224,17 +224,21 @@ public class GameTests : IDisposable
 		}
 	}
 
-	// the menu's Exit: the game's model, seats and scene are gone and the room is back, where the user opens the table
-	// again (the server keeps the place: no request tells it) and gets the running game back
+	// the menu's Exit: the game's model, seats and scene are gone and the room is back (the scene shows the lobby again: its
+	// room_enter frees the place); the other and both lobbies see him alone at the table, where the user sits again
 	[Fact]
 	public void ExitLeavesTheTableAndTheLobbyOpensItAgain()
 	{
 		LGMBura game = Begin("game-exit");
+		int other = game.m_places.First(p => p != game.placeMy()).m_user.m_user.m_id;
+		GameLobby.instance.gameObject.SetActive(false);
 		MenuScript.instance.ButtonExit();
 		Assert.True(game.m_places.Count == 0 && GameRevolver.instance.r_places.Count == 0 && !UnityEngine.SceneManagement.SceneManager.GetSceneByName("GameScene").isLoaded);
-		Assert.True(Host.Run(() => GameLobby.instance != null && GameLobby.instance.gameObject.activeInHierarchy), "back in the room");
-		Assert.True(Host.Run(() => Driver.Join(Host.app.session().id()), 20), "the table listed");
-		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "the game back");
+		GameLobby.instance.gameObject.SetActive(true);
+		m_other.Said("players " + other);
+		Assert.True(Host.Run(() => GameLobby.instance.GetComponent<RVQuickCollection>().m_presentedTables.Keys.Any(t => t.m_players.Count == 1 && t.m_players[0].m_id == other)), "one player listed");
+		Assert.True(Host.Run(() => Driver.Join(other), 20), "the table listed");
+		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "a new game");
 		GiveUp();
 	}
 }
