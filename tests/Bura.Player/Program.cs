@@ -2,7 +2,7 @@
 // player the way the user does, or takes a ticket to the given tournament and accepts its invitation, and plays by
 // tapping its cards, and tells what it sees, a line each:
 // user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
-// game_end, balance <cents>, info <the tournament's info panel: title: text>.
+// game_end, balance <cents>, info <the tournament's info panel: title: text>, players <the ids of its table's players>.
 // It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
 // Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id>|tournament=<id> [seconds]
 using System;
@@ -44,7 +44,7 @@ public static class Program
 		else
 			Driver.Run(() => Driver.Join(int.Parse(args[1])), 20);
 
-		string dealt = "", tricks = "", balance = "", info = "";
+		string dealt = "", tricks = "", balance = "", info = "", players = "";
 		bool ended = false;
 		Driver.Run(() =>
 		{
@@ -73,6 +73,9 @@ public static class Program
 			string i = trn != null && trn.tournamentInfo.activeSelf ? "info " + trn.tournamentInfoTitle.text + ": " + trn.tournamentInfoDesc.text : "";
 			if (i != info && i != "") Say(i);
 			info = i;
+			string p = LGSGame.table == null ? "" : "players " + string.Join(",", LGSGame.table.m_players.Select(u => u.m_id));
+			if (p != players && p != "") Say(p);
+			players = p;
 			if (input == "exit") MenuScript.instance.ButtonExit();
 			if (input == "exit") input = null;
 			return input == "quit";
