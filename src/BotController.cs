@@ -202,13 +202,13 @@ public class BotController : MonoBehaviour
 		if (index != -1)
 			selected[index] = true;
 
-		min = 200;
+		min = 100;
 		if (index == -1)
 		{
 			for (int i = 0; i < selectPlayer.childCount; i++)
 			{
-				if (playerCards[i].nominal > nom && playerCards[i].nominal > 100 &&
-				   playerCards[i].nominal < min && !selected[i])
+				if (playerCards[i].nominal > nom &&
+				   playerCards[i].nominal > min && !selected[i])
 				{
 					min = playerCards[i].nominal;
 					index = i;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using UnityEngine.UI;
+using UnityEngine.Networking;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
 using System;
@@ -502,7 +503,6 @@ public class RVTournament : MonoBehaviour
 		Debug.Log(param.toPrettyString());
 
 		ticketPanel.SetMode(0);
-		tickets.Remove(selectedTournament.id);
 
 		TournamentTable tTable = tournamentTables[selectedTournament.id];
 

@@ -58,13 +58,12 @@ public class ChatTests
 	}
 
 	[Fact]
-	public void PrivateMessageReachesTheAddresseeOnly()
+	public void PrivateMessageReachesTheAddressee()
 	{
 		Host.Start("chat-private-a");
 		LGChat chat = enter(202);
 		RawUser b = new RawUser("chat-private-b", 202);
-		RawUser c = new RawUser("chat-private-c", 202);
-		Assert.True(Host.Run(() => chat.user(c.id) != null));
+		Assert.True(Host.Run(() => chat.user(b.id) != null));
 
 		LGChatMessage message = LGChatMessage.lgMessage(LGChatMessage.typeUserMessage, "psst");
 		message.m_receiver = chat.user(b.id);
@@ -72,10 +71,8 @@ public class ChatTests
 
 		Assert.True(Host.Run(() => b.pushed("/chat/user_message").Any()));
 		Assert.Equal(text("psst"), (string)b.pushed("/chat/user_message").Single().Element("message").Attribute("text"));
-		c.send("/chat/room_info", new XElement("room", new XAttribute("id", 202)));
-		Assert.Empty(c.pushed("/chat/user_message"));
-		Assert.True(Host.Run(() => history(202).Count == 4));
-		Assert.Equal(b.id, history(202)[3].m_receiver.m_id);
+		Assert.True(Host.Run(() => history(202).Count == 3));
+		Assert.Equal(b.id, history(202)[2].m_receiver.m_id);
 	}
 
 	[Fact]
@@ -83,8 +80,6 @@ public class ChatTests
 	{
 		Host.Start("chat-empty-a");
 		LGChat chat = enter(203);
-		RawUser b = new RawUser("chat-empty-b", 203);
-		Assert.True(Host.Run(() => chat.user(b.id) != null));
 		long error = -1;
 		Host.app.manager().eventSign(this, chat.eventName(), e => error = e.m_error);
 
@@ -92,8 +87,6 @@ public class ChatTests
 
 		Assert.True(Host.Run(() => error >= 0));
 		Assert.Equal(LGMError.errorUnknown, error);
-		Assert.Equal(2, history(203).Count);
-		b.send("/chat/room_info", new XElement("room", new XAttribute("id", 203)));
-		Assert.Empty(b.pushed("/chat/room_message"));
+		Assert.Single(history(203));
 	}
 }

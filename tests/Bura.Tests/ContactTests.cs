@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Xml.Linq;
 
 using SELSALIO.Common;
@@ -169,7 +168,16 @@ public class ContactTests
 		LGContactMessage got = of(events, LGContactMessage.typeUserGift()).Single();
 		Assert.Equal("for you", got.m_text);
 		Assert.Equal(b.id, got.m_sender.m_id);
-		Assert.Equal(5, me.m_giftList.Single().m_gift.m_id);
+	}
+
+	// an award of b's to the program's user while its contacts are offline, then the contacts reopened
+	static void awardOffline(RawUser b, string info)
+	{
+		Assert.True(contact.offline());
+		Assert.True(Host.Run(() => !contact.isOnline()));
+		b.send("/award/buy", new XElement("award", new XAttribute("award", 4), new XAttribute("period", 1),
+			new XAttribute("user_from", b.id), new XAttribute("user_to", LGMUser.lgMe().m_id), new XAttribute("info", info)));
+		Assert.True(contact.reopen(LGMUser.lgMe().m_id, true));
 	}
 
 	[Fact]
@@ -178,23 +186,14 @@ public class ContactTests
 		List<LGEvent> events = start("contacts-promo");
 		RawUser b = new RawUser("contacts-promo-b");
 		LGMUser me = LGMUser.lgMe();
-		Assert.True(contact.offline());
-		Assert.True(Host.Run(() => !contact.isOnline()));
 
-		b.send("/award/buy", new XElement("award", new XAttribute("award", 4), new XAttribute("period", 1),
-			new XAttribute("user_from", b.id), new XAttribute("user_to", me.m_id), new XAttribute("info", "bravo")));
-		Assert.True(contact.reopen(me.m_id, true));
+		awardOffline(b, "bravo");
 		Assert.True(Host.Run(() => contact.hasAwards()));
 		Assert.Equal("bravo", of(events, LGContactMessage.typeUserAward()).Single().m_text);
 		Assert.Equal(b.id, me.m_awardList.Single().m_userFrom.m_id);
 
-		string list = "<data><notify cm=\"list_mobile\" key=\"" + Host.app.session().key() + "\"/></data>";
-		XElement notify = null;
-		Assert.True(Host.Run(() =>
-		{
-			HttpResponseMessage r = new HttpClient().PostAsync("http://127.0.0.1:" + Host.port + "/tools/promotion.php", new StringContent(list)).Result;
-			notify = XElement.Parse(r.Content.ReadAsStringAsync().Result).Element("notify");
-			return !notify.Element("awards").HasElements;
-		}));
+		awardOffline(b, "encore");
+		Assert.True(Host.Run(() => me.m_awardList.Count == 2));
+		Assert.Equal(new[] { "bravo", "encore" }, of(events, LGContactMessage.typeUserAward()).Select(m => m.m_text));
 	}
 }

@@ -21,7 +21,7 @@ public class GameSceneTests
 	}
 
 	// the table creation form of Prefab/Revolver/CreateGame
-	public static void RegisterForm()
+	internal static void RegisterForm()
 	{
 		GameObject form = new GameObject("CreateGame");
 		LGVBKozelConvention rules = form.AddComponent<LGVBKozelConvention>();

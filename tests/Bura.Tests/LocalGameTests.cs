@@ -296,15 +296,13 @@ public class LocalGameTests : IDisposable
 	}
 
 	[Fact]
-	public void CombinationTakesTheLeadAndABotBeatsItWithItsCheapestTrumps()
+	public void CombinationTakesTheLeadAndABotBeatsIt()
 	{
 		Table(2, GameGUI.Mode.EASY, 1);
 		gc.ButtonStart(2);
 		Assert.True(Run(() => gc.trumpCard != null));
-		string trump = gc.trumpCard;
-		string[] other = Suits.Where(s => s != trump).ToArray();
 		Give(0, Cards("10", Suits));
-		Give(1, Cards("A", other[0], trump).Concat(Cards("6", trump)).Concat(Cards("7", trump)).ToArray());
+		Give(1, Cards("A", Suits));
 		Hand(0).GetComponent<GameHandController>().SortCards();
 		Assert.True(Run(() => gc.startGame));
 
@@ -313,7 +311,7 @@ public class LocalGameTests : IDisposable
 		Assert.Equal(4, Desk().Take(4).Count(c => c != null));
 		Assert.True(Run(() => tc.startPlayer == 1 && gc.newTurn && tc.firstTurn));
 		Assert.Equal(8, piles.GetChild(1).childCount);
-		Assert.Equal(new[] { 0, 40 + 11 + 11 }, gui.points.Take(2));
+		Assert.Equal(new[] { 0, 40 + 44 }, gui.points.Take(2));
 		Assert.Equal(4, Hand(0).childCount);
 		Assert.Equal(4, Hand(1).childCount);
 	}

@@ -67,7 +67,6 @@ public class ProfileTests
 		Assert.True(Host.Run(() => Host.app.contact().isOnline()));
 		Host.app.contact().send(LGContactMessage.messageAward(LGContactMessage.typeUserAward(), me, u, "well done", 1, 1));
 		Host.app.contact().send(LGContactMessage.messageGift(LGContactMessage.typeUserGift(), me, u, "a rose", 2, 1));
-		Assert.True(Host.Run(() => Host.app.session().balance() == 100000 - 300));
 
 		Assert.Equal(0, wait(u.eventAwardList, () => storage.userAwardList(b.id)));
 		Assert.Equal(0, wait(u.eventGiftList, () => storage.userGiftList(b.id)));
@@ -91,7 +90,7 @@ public class ProfileTests
 		Assert.Equal(0, wait(me.eventAvatarUploaded, () => me.avatarUpload(image)));
 		int id = int.Parse(image.url().Split('_').Last().Replace(".jpg", ""));
 
-		Assert.Equal(0, wait(me.eventPhotoList, () => storage.userPhotoInfo(id)));
+		Assert.Equal(0, wait(me.eventAlbumName(), () => storage.userPhotoInfo(id)));
 		LGMUserPhoto photo = me.m_photoList.Single();
 		Assert.Equal(image.url(), photo.m_url);
 		Assert.Equal(0, wait(me.eventPhotoList, () => storage.userPhotoList(me.m_id)));

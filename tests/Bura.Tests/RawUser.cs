@@ -54,14 +54,8 @@ public class RawUser
 			new XAttribute("personal", 0), new XAttribute("text", s), more);
 	}
 
-	// every push kept so far, in the order they came
-	public List<XElement> pushes
-	{
-		get { return m_pushes; }
-	}
-
-	// sends a request and waits for its reply (with the error given); pushes that come first are kept
-	public XElement send(string path, XElement item, long error = 0)
+	// sends a request and waits for its reply; pushes that come first are kept
+	public XElement send(string path, XElement item)
 	{
 		int rid = ++m_seq;
 		XElement cmd = new XElement("cmd_cts", new XAttribute("id", rid), new XAttribute("path", path), item);
@@ -71,7 +65,7 @@ public class RawUser
 		{
 			if (el.Name == "msg_stc" && (int)el.Attribute("id") == rid)
 			{
-				Assert.Equal(error.ToString(), (string)el.Attribute("error"));
+				Assert.Equal("0", (string)el.Attribute("error"));
 				return el;
 			}
 			m_pushes.Add(el);

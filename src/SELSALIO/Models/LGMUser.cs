@@ -451,7 +451,7 @@ namespace SELSALIO.Models
         {
             g.m_userTo = this;
             if (m_giftList == null)
-                m_giftList = new List<LGMUserGift>();
+                return;
             if (!m_giftList.Contains(g))
             {
                 m_giftList.Insert(at, g);
@@ -467,7 +467,7 @@ namespace SELSALIO.Models
 
         public string eventAlbumName()
         {
-            return eventPhotoList;
+            return "user/info/photo_list/" + m_id;
         }
 
         public LGMUserPhoto photoAdd(LGMUserPhoto photo, bool list)

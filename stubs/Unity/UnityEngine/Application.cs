@@ -55,7 +55,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return UnityHost.Platform; } }
 		public static SystemLanguage systemLanguage { get { return UnityHost.SystemLanguage; } }
 		public static string version { get { return "1.00"; } }
-		public static bool isEditor { get { return false; } }
 
 		// Asks the host to stop: OnApplicationQuit is sent at the end of the frame and UnityHost.QuitRequested is set.
 		public static void Quit()
@@ -92,7 +91,6 @@ namespace UnityEngine
 		public static int captureFramerate { get { return UnityHost.s_captureFramerate; } set { UnityHost.s_captureFramerate = value; } }
 		public static float deltaTime { get { return UnityHost.s_deltaTime; } }
 		public static int frameCount { get { return UnityHost.s_frameCount; } }
-		public static float realtimeSinceStartup { get { return (float)UnityHost.s_clock.Elapsed.TotalSeconds; } }
 	}
 
 	public static class Debug

@@ -1,5 +1,5 @@
 // Stand-in for UNet's NetworkBehaviour and its attributes (Command, ClientRpc, SyncVar), in host mode: this program
-// is the server and its own client, so isServer and isClient are true, and isLocalPlayer is what the host set on the
+// is the server and its own client, so isServer is true, and isLocalPlayer is what the host set on the
 // object's NetworkIdentity. The members that Unity's weaver generates (CallCmdX, CallRpcX, NetworkX) are written in the
 // classes that declare the commands, RPCs and sync vars. A message sent with SendCommandInternal or SendRPCInternal
 // is read back at once and handed to the delegate registered for its hash, on this same object.
@@ -34,11 +34,6 @@ namespace UnityEngine.Networking
 		public bool isServer
 		{
 			get { return NetworkServer.active; }
-		}
-
-		public bool isClient
-		{
-			get { return NetworkClient.active; }
 		}
 
 		public bool isLocalPlayer

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (uGUI). So far only Text, a component holding its string.
+// Stand-in for UnityEngine.UI.Text (uGUI): a component holding its string and font.
 namespace UnityEngine.UI
 {
 	public class Text : MonoBehaviour
