@@ -33,14 +33,14 @@ public class ContactTests
 	}
 
 	// a message of the program's user, made and sent as the profile screen does (LGVUserInfo)
-	static void send(int type, int uid, int relation = 0, string text = "")
+	internal static void send(int type, int uid, int relation = 0, string text = "")
 	{
 		LGContactMessage m = LGContactMessage.message(type, LGMUser.lgUser(uid), text);
 		m.m_relation = relation;
 		Assert.True(contact.send(m));
 	}
 
-	static XElement contactEl(RawUser from, int to, params XAttribute[] more)
+	internal static XElement contactEl(RawUser from, int to, params XAttribute[] more)
 	{
 		return new XElement("contact", new XAttribute("id", from.id), new XAttribute("user", to), more);
 	}

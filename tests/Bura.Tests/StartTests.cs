@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Xml.Linq;
+
 using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Session;
@@ -27,6 +30,12 @@ public class StartTests
 		LGSession session = Host.app.session();
 		int id = session.id();
 		string key = session.key();
+		RawUser b = new RawUser("sleep-b");
+		b.send("/contact/online", new XElement("contact", new XAttribute("id", b.id)));
+		b.send("/contact/add", ContactTests.contactEl(b, id, new XAttribute("type", "friend")));
+		Assert.True(Host.Run(() => Host.app.contact().isOnline()));
+		ContactTests.send(LGContactMessage.typeUserContactAdd(), b.id, LGContact.relationFriend());
+		Assert.True(Host.Run(() => Host.app.contact().user(b.id) != null));
 
 		UnityHost.SendApplicationPause(true);
 		Assert.False(session.isOpen());
@@ -35,6 +44,11 @@ public class StartTests
 		Assert.True(Host.Run(() => session.isOpen()));
 		Assert.Equal(id, session.id());
 		Assert.NotEqual(key, session.key());
+
+		// the other user sees the woken user online again, and his message reaches him
+		Assert.True(Host.Run(() => b.pushed("/contact/online").Any() && Host.app.contact().user(b.id) != null));
+		b.send("/contact/send", ContactTests.contactEl(b, id, new XAttribute("message", "back")));
+		Assert.True(Host.Run(() => Host.app.contact().hasMessages()));
 	}
 
 	[Fact]

@@ -374,6 +374,10 @@ namespace SELSALIO.Session
 
 		protected void close()
 		{
+			if (m_open)
+			{
+				eventSend(eventClose, this, LGMError.errorSessionConnectionLost);
+			}
 			m_open = false;
 			m_socket.disconnect();
 			m_requestServer.Clear();
