@@ -56,6 +56,7 @@ public class GameRevolver : MonoBehaviour, ILGVGame
 		int my = m_adapterHelper.m_myPlace != 0 ? m_adapterHelper.m_myPlace : 1;
 
 		GameController.isWatcher = m_model.placeMy() == null;
+		r_places[0].tag = GameController.isWatcher ? "Untagged" : "Player";		// a watcher's first seat is a player's, not his own
 		RVMath.placeCount = count;
 
 		deck.m_model = bura.m_deck;

@@ -23,4 +23,17 @@ public class MenuScript : MonoBehaviour {
 	public void ButtonExit () {
 		GameRevolver.instance.exit();
 	}
+
+	// the result panel's buttons
+	public void ButtonAgain () {
+		GameRevolver.instance.m_adapterHelper.gameAccept();
+	}
+
+	public void ButtonJoin () {
+		GameRevolver.instance.m_adapterHelper.gamePlayerEnterToPlace();
+	}
+
+	public void ButtonClose () {
+		GameRevolver.instance.result.gameObject.SetActive(false);
+	}
 }

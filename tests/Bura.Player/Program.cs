@@ -2,7 +2,8 @@
 // player the way the user does and plays by tapping its cards, and tells what it sees, a line each:
 // user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
 // game_end, balance <cents>.
-// It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
+// It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit, "again" takes
+// the next game by the result panel's Again.
 // Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id> [seconds]
 using System;
 using System.Linq;
@@ -57,6 +58,8 @@ public static class Program
 				bool end = GameRevolver.instance.result.gameObject.activeSelf;
 				if (end && !ended) Say("game_end");
 				ended = end;
+				if (input == "again" && GameRevolver.instance.result.bAgain.activeSelf) MenuScript.instance.ButtonAgain();
+				if (input == "again" && GameRevolver.instance.result.bAgain.activeSelf) input = null;
 			}
 			string b = "balance " + app.session().balance();
 			if (b != balance) Say(b);

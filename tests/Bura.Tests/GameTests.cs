@@ -103,7 +103,7 @@ public class GameTests : IDisposable
 		foreach (RVGamePlace seat in GameRevolver.instance.r_places)
 		{
 			LGMBuraPlace place = (LGMBuraPlace)seat.m_model;
-			if (seat.GetComponent<PlayerAvatar>().userName.text != place.m_user.m_user.m_nick || !Ids(seat.player.transform).SequenceEqual(Ids(place.m_hand))
+			if (seat.GetComponent<PlayerAvatar>().userName.text != "Guest" + place.m_user.m_user.m_id || !Ids(seat.player.transform).SequenceEqual(Ids(place.m_hand))
 				|| !Ids(seat.cardTrick.transform).SequenceEqual(Ids(place.m_trick)) || seat.aScore.GetComponent<Text>().text != place.m_scoreRound.ToString()
 				|| place.isTurn() && seat.timer.tTurn.text == "0")
 				return false;
@@ -135,6 +135,12 @@ public class GameTests : IDisposable
 		Assert.True(Host.Run(() => Host.app.session().balance() != Start));
 		Assert.Equal(1000, Math.Abs(Host.app.session().balance() - Start));
 		Assert.Equal(2 * Start, Host.app.session().balance() + other);
+
+		// Again at both programs: the next game at the table
+		m_other.Tell("again");
+		MenuScript.instance.ButtonAgain();
+		Assert.True(Host.Run(() => !GameRevolver.instance.result.gameObject.activeSelf && Driver.Hand().Count > 0, 20), "game 2");
+		m_other.Said("dealt");
 	}
 
 	[Fact]
@@ -198,7 +204,7 @@ public class GameTests : IDisposable
 		using (Player watcher = new Player("game-watch-third", Host.app.session().id()))
 		{
 			int third = int.Parse(watcher.Said("user ").Substring(5));
-			watcher.Said("watching " + string.Join(",", game.m_places.OrderBy(p => p.m_id).Select(p => ((LGMBuraPlace)p).m_user.m_user.m_nick)));
+			watcher.Said("watching " + string.Join(",", game.m_places.OrderBy(p => p.m_id).Select(p => "Guest" + p.m_user.m_user.m_id)));
 			watcher.Said("trick");
 			watcher.Said("trick");
 

@@ -273,6 +273,7 @@ namespace SELSALIO.Session
 			m_key = msg.attrStr("session.key");
 			m_hsh = msg.attrStr("session.hsh");
 			m_balance = msg.attrLong("user.balance");
+			LGMUser.lgMe().m_nick = msg.attrStr("user.nick");
 			m_guest = true;
 			if (msg.node("location") != null)
 			{
