@@ -3,7 +3,8 @@
 // tapping its cards, and tells what it sees, a line each:
 // user <id>, seated <place> or watching <the seats' names>, dealt <card ids>, trick <round score of each place>,
 // game_end, balance <cents>, info <the tournament's info panel: title: text>, players <the ids of its table's players>.
-// It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit.
+// It ends after the given seconds or when its input closes; "exit" leaves the table by the menu's Exit, "again" takes
+// the next game by the result panel's Again.
 // Usage: BURA_SERVER=127.0.0.1:<port> dotnet Bura.Player.dll <device id> <player id>|tournament=<id> [seconds]
 using System;
 using System.Linq;
@@ -65,6 +66,8 @@ public static class Program
 				bool end = GameRevolver.instance.result.gameObject.activeSelf;
 				if (end && !ended) Say("game_end");
 				ended = end;
+				if (input == "again" && GameRevolver.instance.result.bAgain.activeSelf) MenuScript.instance.ButtonAgain();
+				if (input == "again" && GameRevolver.instance.result.bAgain.activeSelf) input = null;
 			}
 			string b = "balance " + app.session().balance();
 			if (b != balance) Say(b);
