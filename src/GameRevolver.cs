@@ -5,6 +5,7 @@ using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game;
 using SELSALIO.Game.Bura;
+using SELSALIO.Game.Bura.Place;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Data;
@@ -196,9 +197,26 @@ public class GameRevolver : MonoBehaviour, ILGVGame
 	public void votingSuccessful(string subject) { }
 	public void votingFailed(string subject) { }
 
-	// the recovered deck's cards to the scene's cards, as a deal does
+	// the recovered cards to the scene's cards (the deck's as they come back to it), laid as the moves lay them: the hands,
+	// the table (a lead there waits for its answer) and the cards of this deal in the piles
 	public void loadRecoverData(LGData data, bool immediate)
 	{
-		deck.onShuffle();
+		foreach (LGMGamePlace p in m_model.m_places)
+		{
+			Lay(((LGMBuraPlace)p).m_hand, true);
+			Lay(((LGMBuraPlace)p).m_trick, false);
+		}
+		Lay((m_model as LGMBura).m_field, true);
+	}
+
+	// bind: the cards are new to the scene; else only the cards whose scene cards are still theirs are laid
+	void Lay(LGMCardCollection cards, bool bind)
+	{
+		for (int i = 0; i < cards.cardCount(); i++)
+		{
+			LGMCard c = cards.cardAt(i);
+			if (bind && !c.m_gap) MixCards.instance.SetPos(c);
+			if (c.m_view != null && (c.m_view as CardController).m_model == c) c.m_view.move(null, cards.m_view, i, 0);
+		}
 	}
 }

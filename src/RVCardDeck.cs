@@ -13,6 +13,7 @@ public class RVCardDeck : MonoBehaviour, ILGVCardCollection, ILGVCardDeck {
 
     public void onReturnCard(LGMCard card)
     {
+        MixCards.instance.SetPos(card);
     }
 
     public void onDrawCard(LGMCard card)

@@ -111,6 +111,17 @@ public class GameTests : IDisposable
 		return true;
 	}
 
+	// the server's next shuffle: the deck's indices (suit by suit, 6 to A) from the bottom, the players' hands on top
+	static void Shuffle(System.Collections.Generic.IEnumerable<int> array)
+	{
+		Host.StartServer();
+		using (HttpClient http = new HttpClient())
+		{
+			string url = "http://127.0.0.1:" + Host.port + "/stand-in/shuffle?array=" + string.Join(",", array);
+			Assert.True(http.Send(new HttpRequestMessage(HttpMethod.Get, url)).IsSuccessStatusCode);
+		}
+	}
+
 	// the user gives up by the menu: the game ends
 	static void GiveUp()
 	{
@@ -156,20 +167,25 @@ public class GameTests : IDisposable
 	[Fact]
 	public void ReconnectedUserGetsTheRunningGameBack()
 	{
+		// the user leads the six of spades, the other takes it with the seven (hearts are trumps) and leads
+		int[] hands = { 19, 18, 9, 1, 27, 21, 11, 10, 0 };
+		Shuffle(Enumerable.Range(0, 36).Except(hands).Concat(hands));
 		LGMBura game = Begin("game-back");
-		Func<bool> trick = () => game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()) > 0;
-		Assert.True(Host.Run(() => { if (!trick()) Driver.Play(); return trick() && GameRevolver.instance.IsMyTurn(); }, 30), "a trick");
-		string table = game.placeAt(0).m_scoreRound + "|" + game.placeAt(1).m_scoreRound + "|" + string.Join(",", Ids(((LGMBuraPlace)game.placeMy()).m_hand));
+		Func<bool> answer = () => game.m_places.Sum(p => ((LGMBuraPlace)p).m_trick.cardCount()) > 0 && game.playerInRound() > 0 && GameRevolver.instance.IsMyTurn();
+		Assert.True(Host.Run(() => { if (!answer()) Driver.Play(); return answer(); }, 30), "the other's lead");
+		Func<string> table = () => game.placeAt(0).m_scoreRound + "|" + game.placeAt(1).m_scoreRound + "|" + string.Join(",", Ids(((LGMBuraPlace)game.placeMy()).m_hand)) + "|" + string.Join(",", Ids(game.m_field));
+		string before = table();
 
 		UnityHost.SendApplicationPause(true);
 		Assert.True(Host.Run(() => !Host.app.session().isOpen()));
 		UnityHost.SendApplicationPause(false);
 		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "the game back");
 		game = Driver.Game();
-		Assert.Equal(table, game.placeAt(0).m_scoreRound + "|" + game.placeAt(1).m_scoreRound + "|" + string.Join(",", Ids(((LGMBuraPlace)game.placeMy()).m_hand)));
-		Assert.True(Host.Run(() => Ids(GameRevolver.instance.r_places[0].player.transform).SequenceEqual(Ids(((LGMBuraPlace)game.placeMy()).m_hand))), "shown again");
+		Assert.Equal(before, table());
+		Assert.True(Host.Run(() => Ids(GameRevolver.instance.r_places[0].player.transform).SequenceEqual(Ids(((LGMBuraPlace)game.placeMy()).m_hand))
+			&& Ids(DeckController.instance.transform).SequenceEqual(Ids(game.m_field).Where(i => i > 0)) && !GameRevolver.instance.endRound), "shown again");
 
-		// the game goes on to its end
+		// the user answers, and the game goes on to its end
 		Assert.True(Host.Run(() => { Driver.Play(); return GameRevolver.instance.result.gameObject.activeSelf && GameRevolver.instance.result.bAgain.activeSelf; }, 90), "game end");
 		m_other.Said("game_end");
 	}
@@ -179,12 +195,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void ACombinationLaidThroughTheViewIsPlayedAtBoth()
 	{
-		Host.StartServer();
-		using (HttpClient http = new HttpClient())
-		{
-			string url = "http://127.0.0.1:" + Host.port + "/stand-in/shuffle?array=" + string.Join(",", Enumerable.Range(0, 36));
-			Assert.True(http.Send(new HttpRequestMessage(HttpMethod.Get, url)).IsSuccessStatusCode);
-		}
+		Shuffle(Enumerable.Range(0, 36));
 		LGMBura game = Begin("game-combo");
 		TouchScript touch = TouchScript.instance;
 		Assert.True(Host.Run(() => GameRevolver.instance.IsMyTurn() && touch.bCombination.interactable), "the combination offered");
