@@ -152,6 +152,7 @@ public class GameTests : IDisposable
 		MenuScript.instance.ButtonAgain();
 		Assert.True(Host.Run(() => !GameRevolver.instance.result.gameObject.activeSelf && Driver.Hand().Count > 0, 20), "game 2");
 		m_other.Said("dealt");
+		GiveUp();
 	}
 
 	[Fact]
