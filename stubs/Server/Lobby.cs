@@ -173,12 +173,14 @@ static class Lobby
 		if (t.Listed) Tell(t, "table_set");
 	}
 
-	// the user leaves the table they are at (but for a running game they play in, when kept); a table left empty goes
+	// the user leaves the table they are at (but for a running game they play in, when kept); a table left empty goes;
+	// a running game left by a player ends: the leaver loses the bet, the others share it
 	public static void Leave(int uid, bool keep = false)
 	{
 		foreach (var t in Tables.Values.Where(x => x.Has(uid) && !(keep && x.Running && x.Places.Contains(uid))).ToList())
 		{
 			var del = t.Del(uid);
+			bool left = t.Running && t.Places.Contains(uid);
 			if (t.Places.Contains(uid)) t.Stop(uid);
 			for (int i = 0; i < t.Places.Length; i++)
 				if (t.Places[i] == uid) t.Places[i] = 0;
@@ -188,6 +190,8 @@ static class Lobby
 			{
 				t.Update(uid, del);
 				Changed(t);
+				if (left) t.End(new XElement("result", t.Players.Select(p => new XElement("user", new XAttribute("id", p),
+					new XAttribute("win", t.Bet + t.Bet / t.Players.Count)))), uid);
 				continue;
 			}
 			Tables.Remove(t.Id);

@@ -3,9 +3,10 @@
 // others), offers a game when every place is taken by a player who sent game_ready, begins it when every player
 // accepted, shuffles (a random permutation of the deck's indices), relays every game packet to all at the table (the
 // sender too), keeps the last save (save, load), counts votes (one passes when every player accepts; after a round_end
-// the server asks for round_begin) and, when a finish or surrender passes, pushes game_end with each player's result
-// and rating and moves the bets between the players' balances; then it offers the next game. Pushes go on the table's
-// path as each user knows it (/<handle>/<room>/0 for a user who made it). For hosts (tests) only:
+// the server asks for round_begin) and, when a finish or surrender passes or a player leaves the running game
+// (Lobby.Leave), pushes game_end with each player's result and rating and moves the bets between the players' balances;
+// then it offers the next game. Pushes go on the table's path as each user knows it (/<handle>/<room>/0 for a user who
+// made it). For hosts (tests) only:
 // GET /stand-in/shuffle?array=<i0,i1,..> makes that permutation the answer to the next shuffle.
 using System.Xml.Linq;
 
@@ -300,13 +301,14 @@ partial class Table
 
 	// the agreed results <result [surrender=place]><user id score win/>..</result>: each player's cash is its win less
 	// the bet; game_end <users><user id places rating_total rating_game><result cash rate_before rate_after result
-	// [reason]/></user>..</users> to all, the balances follow, and the next game is offered
-	void End(XElement results)
+	// [reason]/></user>..</users> to all, the balances follow, and the next game is offered; a leaver (already off the
+	// table) has the reason leave
+	public void End(XElement results, int leaver = 0)
 	{
 		int surrender = (int?)results?.Attribute("surrender") ?? 0;
 		var users = new XElement("users");
 		var cash = new Dictionary<int, int>();
-		foreach (int uid in Players)
+		foreach (int uid in Players.Append(leaver).Where(u => u != 0))
 		{
 			var won = results?.Elements("user").FirstOrDefault(u => (int?)u.Attribute("id") == uid);
 			cash[uid] = ((int?)won?.Attribute("win") ?? 0) - Bet;
@@ -315,7 +317,8 @@ partial class Table
 			var user = UserNode(uid);
 			user.Add(new XElement("result", new XAttribute("cash", cash[uid]), new XAttribute("rate_before", before),
 				new XAttribute("rate_after", Rating(uid)), new XAttribute("result", cash[uid] > 0 ? "win" : "lose"),
-				surrender > 0 && surrender <= Places.Length && Places[surrender - 1] == uid ? new XAttribute("reason", "surrender_offer") : null));
+				uid == leaver ? new XAttribute("reason", "leave")
+				: surrender > 0 && surrender <= Places.Length && Places[surrender - 1] == uid ? new XAttribute("reason", "surrender_offer") : null));
 			users.Add(user);
 		}
 		Tell("game_end", All, users);

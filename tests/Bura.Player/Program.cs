@@ -50,6 +50,9 @@ public static class Program
 		Driver.Run(() =>
 		{
 			Driver.Play();
+			string p = LGSGame.table == null ? "" : "players " + string.Join(",", LGSGame.table.m_players.Select(u => u.m_id));
+			if (p != players && p != "") Say(p);
+			players = p;
 			LGMBura game = Driver.Game();
 			if (game != null && game.m_places.Count > 0)
 			{
@@ -76,9 +79,6 @@ public static class Program
 			string i = trn != null && trn.tournamentInfo.activeSelf ? "info " + trn.tournamentInfoTitle.text + ": " + trn.tournamentInfoDesc.text : "";
 			if (i != info && i != "") Say(i);
 			info = i;
-			string p = LGSGame.table == null ? "" : "players " + string.Join(",", LGSGame.table.m_players.Select(u => u.m_id));
-			if (p != players && p != "") Say(p);
-			players = p;
 			if (input == "exit") MenuScript.instance.ButtonExit();
 			if (input == "exit") input = null;
 			return input == "quit";

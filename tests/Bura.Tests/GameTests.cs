@@ -243,7 +243,8 @@ public class GameTests : IDisposable
 	}
 
 	// the menu's Exit: the game's model, seats and scene are gone and the room is back (the scene shows the lobby again: its
-	// room_enter frees the place); the other and both lobbies see him alone at the table, where the user sits again
+	// room_enter frees the place); the game ends for the other, who wins the bet of the one who left; the other and both
+	// lobbies see him alone at the table, where the user sits again, and both are dealt the next game
 	[Fact]
 	public void ExitLeavesTheTableAndTheLobbyOpensItAgain()
 	{
@@ -254,9 +255,14 @@ public class GameTests : IDisposable
 		Assert.True(game.m_places.Count == 0 && GameRevolver.instance.r_places.Count == 0 && !UnityEngine.SceneManagement.SceneManager.GetSceneByName("GameScene").isLoaded);
 		GameLobby.instance.gameObject.SetActive(true);
 		m_other.Said("players " + other);
+		m_other.Said("game_end");
+		Assert.Equal(Start + 1000, long.Parse(m_other.Said("balance " + (Start + 1000)).Substring(8)));
+		Assert.True(Host.Run(() => Host.app.session().balance() == Start - 1000), "the bet lost");
 		Assert.True(Host.Run(() => GameLobby.instance.GetComponent<RVQuickCollection>().m_presentedTables.Keys.Any(t => t.m_players.Count == 1 && t.m_players[0].m_id == other)), "one player listed");
+		m_other.Tell("again");
 		Assert.True(Host.Run(() => Driver.Join(other), 20), "the table listed");
 		Assert.True(Host.Run(() => Driver.Game() != null && Driver.Game() != game && Driver.Hand().Count > 0, 20), "a new game");
+		m_other.Said("dealt");
 		GiveUp();
 	}
 }
