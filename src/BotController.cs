@@ -58,7 +58,7 @@ public class BotController : MonoBehaviour
 			AS.SetPositionAvatar();
 			
 			string newName = string.Empty;
-			Sprite iconAvatar = new Sprite();
+			Sprite iconAvatar = null;
 			// Random names
 			if (i == 1)
 				BotNames.instance.GetRandomName(ref newName, ref iconAvatar, true);
