@@ -36,7 +36,9 @@ public class LGSGame : LGNavigatorScene {
 	}
 
 	public void goToBank() {
-		m_navigator.sceneLoadWithAnimForw("LGSBank");
+		if (m_navigator != null) {
+			m_navigator.sceneLoadWithAnimForw("LGSBank");
+		}
 	}
 
 	// the game puts its own navbar in place of the lobby one
