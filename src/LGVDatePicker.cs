@@ -167,7 +167,7 @@ public class LGVDatePicker : LGVPickerBase
     protected void fillYears()
     {
 		Object prefab = Resources.Load(LGApplication.getPathToPrefab("Picker/LGVPickerLine"));
-        for (int j = 1900; j <= 2014; j++)
+        for (int j = 1900; j <= System.DateTime.Now.Year; j++)
         {
 			GameObject child = NGUITools.AddChild(m_body.gameObject, prefab as GameObject);
             m_grid3.AddChild(child.transform);
