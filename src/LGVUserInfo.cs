@@ -97,6 +97,7 @@ public class LGVUserInfo : LGVObject
 	public void close()
 	{
 		eventUnsignAll();
+		m_open = false;
 	}
 	public void onContact(LGEvent e)
 	{
@@ -142,6 +143,9 @@ public class LGVUserInfo : LGVObject
 		UIWidget container 				= m_statPlace.GetComponent<UIWidget>();
 		bool first						= true;
 		float currentUp					= 0;
+
+		foreach (LGVUserStatCell old in container.GetComponentsInChildren<LGVUserStatCell>(true))
+			Destroy(old.gameObject);
 
 		foreach (int gameId in m_user.m_statList.Keys)
 		{
