@@ -41,7 +41,7 @@ public class PlayerAvatar : MonoBehaviour {
 
 		Texture2D texture = Resources.Load("Skins/phone/sd/img/flags/c" + flag) as Texture2D;
 		
-		Sprite f = Sprite.Create (texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
+		Sprite f = texture != null ? Sprite.Create (texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero) : null;
 		if (userFlag != null) {
 			userFlag.overrideSprite = f;
 		}
