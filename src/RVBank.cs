@@ -59,6 +59,7 @@ public class RVBank : MonoBehaviour
 	private void onBankLoad(LGEvent e)
 	{
         isLoading = false;
+        MenuOnline.instance.ShowModal(false);
 		if (e.m_error != 0)
 		{
 			return;
