@@ -335,7 +335,9 @@ public class RVTournament : MonoBehaviour
 				continue;
 
 			//обновляем табличку
-			TournamentTable tTable = tournamentTables[tick.Key];
+			TournamentTable tTable;
+			if(!tournamentTables.TryGetValue(tick.Key, out tTable))
+				continue;
 
 			tTable.update("Участвую");
 
@@ -438,7 +440,7 @@ public class RVTournament : MonoBehaviour
 		SELSALIO.Common.LGData userdata = param.node( "ticket" );
 
 		//добавляем новый билет в список
-		tickets.Add(selectedTournament.id, userdata.attrStr("id"));
+		tickets[selectedTournament.id] = userdata.attrStr("id");
 		TournamentTable tTable = tournamentTables[selectedTournament.id];
 		
 		tTable.update("Участвую");
@@ -501,6 +503,12 @@ public class RVTournament : MonoBehaviour
 		LGHttpData data = e.m_data as LGHttpData;
 		SELSALIO.Common.LGData param = data.responseData();
 		Debug.Log(param.toPrettyString());
+
+		if(param.node( "error" ) != null)
+		{
+			ticketPanel.SetMode(4);
+			return;
+		}
 
 		ticketPanel.SetMode(0);
 
@@ -920,6 +928,9 @@ public class RVTournament : MonoBehaviour
 
 	private void SetCurrentPage()
 	{
+		if(currentPage >= page.Count)
+			currentPage = page.Count - 1;
+
 		foreach(GameObject go in page[0])
 		{
 			go.SetActive(false);

@@ -113,6 +113,12 @@ public class TournamentTests
 		ticket.onClick.Invoke();
 		Assert.True(Host.Run(() => Host.app.session().balance() == 100000 && Label(ticket) == "Билет на турнир" && Price().Contains(">500<")), "refunded");
 
+		// bought again before the next refresh, and left again
+		ticket.onClick.Invoke();
+		Assert.True(Host.Run(() => Host.app.session().balance() == 50000 && Label(ticket) == "Покинуть турнир"), "bought again");
+		ticket.onClick.Invoke();
+		Assert.True(Host.Run(() => Host.app.session().balance() == 100000 && Label(ticket) == "Билет на турнир"), "refunded again");
+
 		// the weekly tournament's ticket costs 5000 points: more than the balance
 		rv.GetTableInfo("201");
 		rv.ButtonShowTicket();
