@@ -20,8 +20,7 @@ namespace SELSALIO.Common.File
             path = Application.persistentDataPath + "/" + path;
             if (path.Contains("/"))
             {
-                int index = path.LastIndexOf('/');
-                string dir = path.Remove(index);
+                string dir = path;
                 LGApplication.log(dir);
                 if (!Directory.Exists(dir))
                 {
