@@ -1033,6 +1033,8 @@ namespace SELSALIO.Common
             }
 
             int uid = m_user.m_id;
+            if (a.m_userTo == null) return;
+
             int from = a.m_userFrom.m_id;
             int to = a.m_userTo.m_id;
 
