@@ -118,6 +118,7 @@ namespace SELSALIO.Common {
 						return null;
 					}
 				}
+				return data;
 			}
 			return null;
 		}
@@ -166,7 +167,7 @@ namespace SELSALIO.Common {
 			string[] ns = path.Split('.');
 			LGData data = this;
 			for(int i = 0; data != null && i < ns.Length; data = data.node(ns[i]), i++)if(i == ns.Length - 1) {
-				return(i >= 0 && i < data.m_attrs.Count) ? (string)data.m_attrs[ns[i]] : null;
+				return(string)data.m_attrs[ns[i]];
 			}
 			return null;
 		}
@@ -348,6 +349,7 @@ namespace SELSALIO.Common {
 					}
 				break;
 				case XmlNodeType.Text:
+					m_current.m_data += xmlreader.Value;
 				break;
 				case XmlNodeType.CDATA:
 				break;
@@ -394,14 +396,14 @@ namespace SELSALIO.Common {
 			result += "<" + m_name;
 			int i;
 			for(i = 0; i < m_attrs.Count; i++) {
-				result += " " + m_keys[i] + "=\"" + (m_attrs[m_keys[i]]) + "\"";
+				result += " " + m_keys[i] + "=\"" + System.Security.SecurityElement.Escape((string)m_attrs[m_keys[i]]) + "\"";
 			}
 			if(m_nodes.Count == 0) {
 				if(m_data == null || m_data.Length == 0) {
 					return result += "/>";
 				}
 			}
-			result += ">" + ((m_data != null && m_data.Length > 0) ? m_data : string.Empty);
+			result += ">" + ((m_data != null && m_data.Length > 0) ? System.Security.SecurityElement.Escape(m_data) : string.Empty);
 			for(i = 0; i < m_nodes.Count; i++) {
 				result += ((LGData)m_nodes[i]).toString();
 			}
