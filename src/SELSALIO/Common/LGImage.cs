@@ -66,7 +66,7 @@ namespace SELSALIO.Common {
 			HTTPManager.SendRequest(url, OnImageDownloaded);
 		}
 		private void OnImageDownloaded(HTTPRequest request, HTTPResponse response) {
-			if(response == null) {
+			if(response == null || !response.IsSuccess) {
 				return;
 			}
 			m_image = response.DataAsTexture2D;
@@ -96,17 +96,10 @@ namespace SELSALIO.Common {
 			query.query(url, onFromHttp);
 		}
 		protected void onFromHttp(LGEvent e) {
-			if(e.m_data == null) {
-				return;
-			}
 			LGHttpImage query = e.m_data as LGHttpImage;
-			if(query.responseImage() == null) {
-				return;
+			if(query != null && query.responseImage() != null && query.responseImage().image() != null) {
+				m_image = query.responseImage().image();
 			}
-			if(query.responseImage().image() == null) {
-				return;
-			}
-			m_image = query.responseImage().image();
 			if(m_cb != null) {
 				LGEvent event1 = LGEvent.lgEvent(eventImageDownloaded, e.m_error, this, this);
 				m_cb(event1);
@@ -193,6 +186,7 @@ namespace SELSALIO.Common {
 				onToHttp(e);
 			} else {
 				LGApplication.log("Request Finished! Request failed!");
+				onToHttp(LGEvent.lgEvent("LGEventImageUploaded", LGMError.errorUnknown, this, this));
 			}
 		}
 	}

@@ -134,6 +134,7 @@ namespace BestHTTP
 		}
 
 		public int StatusCode { get; private set; }
+		public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
 		public byte[] Data { get; private set; }
 
 		public string DataAsText
