@@ -89,7 +89,7 @@ namespace SELSALIO.Common.Modal
                     NGUITools.Destroy(m_modals[i].gameObject.transform.parent.gameObject);
                     m_modals.RemoveAt(i);
                     if(!all)
-                        return m_modals.Count;
+                        break;
                 }
             }
             if (m_modals.Count == 0 && m_modalsWait.Count==0)
