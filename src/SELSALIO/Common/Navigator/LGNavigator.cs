@@ -478,6 +478,10 @@ namespace SELSALIO.Common.Navigator
 
                         sceneDestroy(scenePopAt(i));
                     }
+
+                    sceneActiveTail();
+
+                    sceneAnimateUnhide(sceneTail(), typeof(NoAnim));
                 }
                 else 
                 {
@@ -687,7 +691,8 @@ namespace SELSALIO.Common.Navigator
         {
             LGNavigatorScene pops = scenePopToPart(name);
 
-            sceneBack();
+            if (pops != null && pops != sceneTail())
+                sceneBack();
 
             return pops;
         }
@@ -697,7 +702,8 @@ namespace SELSALIO.Common.Navigator
         {
             LGNavigatorScene pops = scenePopToPart(name);
             
-            sceneBack();
+            if (pops != null && pops != sceneTail())
+                sceneBack();
             
             return pops;
         }
