@@ -91,6 +91,7 @@ namespace SELSALIO.Common.Sockets
 		// cannot wait, maybe never return this
 		LGApplication.app().manager().eventUnsignAll(this); // clean group signature
 		
+		disconnect();
 		close();
 		
 		base.onDestroy();
