@@ -199,7 +199,7 @@ namespace SELSALIO.Common.Sockets
 	  
 	  logMsg("connection ready");
 	  
-	  m_state = stateConnect;
+	  m_state = stateRun;
 	  m_error = errorNone;
 
 	  eventSend(eventConnect, this, 0);
@@ -320,7 +320,7 @@ namespace SELSALIO.Common.Sockets
 	
 	public bool isConnected()
 	{
-	  return m_state == stateConnect;
+	  return m_state == stateRun;
 	}
 	
 	public void lost()
@@ -422,7 +422,7 @@ namespace SELSALIO.Common.Sockets
 		}
 	  }
 	  
-	  if (m_state == stateConnect) // handling protocol synchronization 
+	  if (m_state == stateRun) // handling protocol synchronization 
 	  {
 		LGSessionPack pack = LGSessionPack.lgPack(xml);
 		m_queue.Enqueue(pack);
