@@ -483,6 +483,9 @@ namespace SELSALIO.Game.Bura
 						continue;
 					}
 					if (m_deck.cardCount () == 0) {
+						if (m_empty) {
+							break;
+						}
 						m_empty = true;
 						m_trumpPiece.move (m_deck);
 					}
@@ -583,7 +586,7 @@ namespace SELSALIO.Game.Bura
 			s.cardDel (s.cardFind (LGCommon.stringToInt (c[0])));
 			s.cardDel (s.cardFind (LGCommon.stringToInt (c[1])));
 			i = 0;
-			for (; i < cards.Split ().Length; i++) {
+			for (; i < c.Length - 2; i++) {
 				m_field.cardAdd (LGMCard.gap());
 			}
 			s.move (m_field);
