@@ -82,7 +82,7 @@ namespace SELSALIO.Game.Common.Card
             x0              = (int)(this.x());
             y0              = (int)(this.y());
             if (width < (cash_width + (piecesCnt - 1) * cash_diff))
-                firstRows   = (int)(Mathf.Floor((width - cash_width) / cash_diff)) + 1;
+                firstRows   = Mathf.Max(1, (int)(Mathf.Floor((width - cash_width) / cash_diff)) + 1);
             else
                 firstRows   = piecesCnt;
 
