@@ -145,7 +145,7 @@ namespace SELSALIO.Game.Common.Card
 
                     if (c.m_gap && d != null)
                     {
-                        m_cards.Add(null);
+                        m_cards[i] = null;
                     }
                     else if (!c.m_gap && d == null)
                     {
