@@ -24,6 +24,8 @@ namespace SELSALIO.Game.Common.Card
 			LGVCardTrump card = sub.GetComponent<LGVCardTrump>();
 			
 			card.m_owner = parent;
+			card.m_showCard = showCard;
+			card.m_showSuit = showSuit;
 			
 			if(templateCard.Length > 0) card.m_templateCard = parent.find<UIWidget>(templateCard);
 			if(templateSuit.Length > 0) card.m_templateSuit = parent.find<UIWidget>(templateSuit);
