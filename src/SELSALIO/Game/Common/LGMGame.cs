@@ -742,6 +742,8 @@ public void turnOfferCancel(bool cancel, LGMGamePlace place)
   {
     p.timerUpdate();
   }
+  
+  onTurnOfferCancel(cancel, place);
 }
 
  protected virtual void onTurnOfferCancel(bool cancel, LGMGamePlace place)
