@@ -306,6 +306,11 @@ namespace SELSALIO.Game.Common
 
                         string path = "game/" + folder + "/place/" + name + cnt + "W";
                         Object obj = Resources.Load(LGApplication.getPathToPrefab(path));
+                        if (obj == null)
+                        {
+                                LGApplication.log("Could not load game scene " + path);
+                                return;
+                        }
                         m_window = NGUITools.AddChild(this.gameObject, (GameObject)obj);
                         m_window.GetComponent<UIWidget>().width = this.GetComponent<UIWidget>().width;
                         m_window.GetComponent<UIWidget>().height = this.GetComponent<UIWidget>().height;
@@ -357,6 +362,11 @@ namespace SELSALIO.Game.Common
 
                         string path = "game/" + folder + "/place/" + name + cnt + "P";
                         Object obj = Resources.Load(LGApplication.getPathToPrefab(path));
+                        if (obj == null)
+                        {
+                                LGApplication.log("Could not load game scene " + path);
+                                return;
+                        }
                         m_window = NGUITools.AddChild(this.gameObject, (GameObject)obj);
                         m_window.GetComponent<UIWidget>().width = this.GetComponent<UIWidget>().width;
                         m_window.GetComponent<UIWidget>().height = this.GetComponent<UIWidget>().height;
@@ -408,6 +418,11 @@ namespace SELSALIO.Game.Common
 
                         string path = "game/" + folder + "/place/" + name + cnt + "W";
                         Object obj = Resources.Load(LGApplication.getPathToPrefab(path));
+                        if (obj == null)
+                        {
+                                LGApplication.log("Could not load game scene " + path);
+                                return;
+                        }
                         m_window = NGUITools.AddChild(this.gameObject, (GameObject)obj);
                         m_window.GetComponent<UIWidget>().width = this.GetComponent<UIWidget>().width;
                         m_window.GetComponent<UIWidget>().height = this.GetComponent<UIWidget>().height;
