@@ -96,7 +96,7 @@ namespace SELSALIO.Game.Common.Modal
                     {
                         for (int j = 0; j < (5 - i); ++j)
                         {
-                            if (ps[j] < ps[j + 1])
+                            if (((j + 1) < results.count()) && (ps[j] < ps[j + 1]))
                             {
                                 tt = ps[j];
                                 ps[j] = ps[j + 1];
