@@ -66,7 +66,7 @@ namespace SELSALIO.Game.Common.Modal
             update();
             {
                 int i = 0;
-                int[] ps = new int[6];
+                int[] ps = new int[6] { int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue };
                 int[] ss = new int[6] { 0, 1, 2, 3, 4, 5 };
                 for (; i < results.count(); ++i)
                 {
