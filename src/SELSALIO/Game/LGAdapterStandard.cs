@@ -316,7 +316,7 @@ namespace SELSALIO.Game
 
 		public bool isDestroyed()
 		{
-			return m_adapterMachine.checkState(state_adapter_game_drop);
+			return (m_adapterMachine == null) || m_adapterMachine.checkState(state_adapter_game_drop);
 		}
 
 		private void clearAllTimers()
