@@ -75,7 +75,10 @@ namespace SELSALIO.Game
                 int win = m_model.getWinPointsForPlace(pd);
                 place_data.attrAddInt("win", win);
                 data.nodeAdd(place_data);
-                m_roundResults.add(pd.m_user.m_user, pd.m_scoreRound, string.Empty, pd.m_scoreGame + pd.m_scoreRound, string.Empty);
+                if (pd.m_user != null)
+                {
+                    m_roundResults.add(pd.m_user.m_user, pd.m_scoreRound, string.Empty, pd.m_scoreGame + pd.m_scoreRound, string.Empty);
+                }
             }
             return data;
         }
