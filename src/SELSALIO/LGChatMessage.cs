@@ -81,7 +81,7 @@ public class LGChatMessage : Models.LGMObject
 		obj.m_sender = sender;
 		obj.m_receiver = receiver;
 		obj.m_text = text;
-		obj.m_gift = 0;
+		obj.m_gift = gift;
 		obj.m_path = path;
 		obj.m_time = Common.LGCommon.now();
 		return obj;
