@@ -132,7 +132,7 @@ namespace SELSALIO.Models
 			string gameTime = LGCommon.timeFormatted(m_table.m_gameTime);
 			convention ["durak.durak_full_info_game_time"] = gameTime;
 			
-			string deck = m_data ["custom"];
+			string deck = m_data.ContainsKey ("custom") ? m_data ["custom"] : string.Empty;
 			convention ["durak.durak_full_info_deck"] = deck;
 			
 			string team;
@@ -195,7 +195,8 @@ namespace SELSALIO.Models
 				convention ["nardi.nardi_full_info_swap"] = localizable("nardi.nardi_info_no");
 			}
 			
-			if(m_data["mars"] == "1"){
+			string mars;
+			if(m_data.TryGetValue ("mars", out mars) && mars == "1"){
 				convention ["nardi.nardid_full_info_mars"] = localizable("nardi.nardi_info_yes");
 			}else{
 				convention ["nardi.nardid_full_info_mars"] = localizable("nardi.nardi_info_no");
