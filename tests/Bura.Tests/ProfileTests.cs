@@ -132,6 +132,10 @@ public class ProfileTests
 		Assert.Equal(Enumerable.Range(1, 8), me.m_presentList.Select(g => g.m_id));
 		Assert.Same(storage.giftFind(3), me.m_presentList[2]);
 		Assert.Equal(new[] { 3, 1, 30 }, new[] { me.m_presentList[2].m_unitPrice, me.m_presentList[2].m_unitMin, me.m_presentList[2].m_unitMax });
+
+		// a gift that came with the list is asked for its price
+		Assert.Equal(0, wait("/gift/info/5", () => storage.giftInfo(5)));
+		Assert.Equal(5, storage.giftFind(5).m_unitPrice);
 	}
 
 	[Fact]

@@ -34,7 +34,7 @@ namespace SELSALIO.Models
 			m_unitMax = 0;
 			m_unitDef = 1;
 			
-			m_lastUpdate = LGCommon.now();
+			m_lastUpdate = 0;
 		}
 		
 		public static LGMGift gift()
