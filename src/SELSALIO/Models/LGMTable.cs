@@ -707,12 +707,13 @@ namespace SELSALIO.Models
 		public LGMUser playerAdd(int uid, int pid)
 		{
 			var p = playerById(uid);
-			if (p != null) return p;
 			var plc = placeById(pid);
-			if (plc == null) return null;
-			if (plc.m_user != null) return null;
-			p = LGMUser.lgUser(uid);
-			m_players.Add(p);
+			if (plc == null || plc.m_user != null) return p;
+			if (p == null)
+			{
+				p = LGMUser.lgUser(uid);
+				m_players.Add(p);
+			}
 			plc.m_user = p;
 			plc.m_data = null;
 			updatePlaceFree();
@@ -800,7 +801,7 @@ namespace SELSALIO.Models
 
 		public LGMPlace placeById(int pid)
 		{
-			return m_places[pid - 1];
+			return pid > 0 && pid <= m_places.Count ? m_places[pid - 1] : null;
         }
 
 		public System.Collections.Generic.List<LGMPlace> placesForPlayerWithId(int uid)
