@@ -383,6 +383,15 @@ namespace SELSALIO.Session
 			m_socket.disconnect();
 			m_requestServer.Clear();
 			m_requestProxy.Clear();
+			foreach (LGSessionPack pack in m_packs)
+			{
+				for (int i = 0; i < pack.requestCount(); i++)
+				{
+					LGSessionRequest request = pack.request(i);
+					Hashtable pending = request.isServer() ? m_requestServer : m_requestProxy;
+					pending[request.m_id] = request;
+				}
+			}
 		}
 
 		//
