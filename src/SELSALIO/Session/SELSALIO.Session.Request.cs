@@ -199,7 +199,7 @@ namespace SELSALIO.Session
 
 		public bool cmdSet (LGData cmd) {
 			m_id = cmd.attrInt ("id");
-			m_name = cmd.attrStr ("name");
+			m_name = cmd.name ();
 			m_path = cmd.attrStr ("path");
 			m_cmd = cmd;
 			return true;
@@ -226,9 +226,9 @@ namespace SELSALIO.Session
 		}
 
 		public bool msgSet (int id, string name, string path, LGData data) {
-			m_msg = LGData.lgData (m_name);
-			m_msg.attrAdd ("id", m_id);
-			m_msg.attrAdd ("path", m_path);
+			m_msg = LGData.lgData (name);
+			m_msg.attrAdd ("id", id);
+			m_msg.attrAdd ("path", path);
 			if (data != null) {
 				for (int i = 0; i < data.nodeCount (); i++) {
 					m_msg.nodeAdd (data.node (i));
