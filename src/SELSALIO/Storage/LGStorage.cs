@@ -211,8 +211,8 @@ namespace SELSALIO.Storage
 		}
 		public LGMUserPhoto userPhoto(int index)
 		{
-			if (m_userPhotos!=null && m_userPhotos[index] != null)
-				return m_userPhotos[index] as LGMUserPhoto;
+			if (m_photos!=null && m_photos[index] != null)
+				return m_photos[index] as LGMUserPhoto;
 			return null;
 		}
 
@@ -1066,12 +1066,13 @@ namespace SELSALIO.Storage
 			LGMUserPhoto up = userPhoto(index);
 
 			if(r.error() > 0) {
-				eventSend(up.eventInfoName(), up, r.error());
+				if (up != null) eventSend(up.eventInfoName(), up, r.error());
 				return;
 			}
 
 			LGData msg = r.msg();
 			up = LGMUserPhoto.photoFromData(msg.node("photos.photo"));
+			m_photos[up.m_id] = up;
 			up.m_user.photoAdd(up, false);
 			eventSend(up.eventInfoName(), up);
 		}
@@ -1180,7 +1181,7 @@ namespace SELSALIO.Storage
 				{
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMUserAward upr = userAwardFind(id);
-					eventSend(upr.eventInfoName(), upr, e.m_error);
+					if (upr != null) eventSend(upr.eventInfoName(), upr, e.m_error);
 				}
 				return;
 			}
@@ -1198,7 +1199,7 @@ namespace SELSALIO.Storage
 			{
 				int id = LGCommon.stringToInt(ids[i]);
 				LGMUserAward upr = userAwardFind(id);
-				eventSend(upr.eventInfoName(), upr, e.m_error);
+				if (upr != null) eventSend(upr.eventInfoName(), upr, LGMError.errorUnknown);
 			}
 		}
 
@@ -1244,7 +1245,7 @@ namespace SELSALIO.Storage
 				{
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMUserGift upr = userGiftFind(id);
-					eventSend(upr.eventInfoName(), upr, e.m_error);
+					if (upr != null) eventSend(upr.eventInfoName(), upr, e.m_error);
 				}
 				return;
 			}
@@ -1262,7 +1263,7 @@ namespace SELSALIO.Storage
 			{
 				int id = LGCommon.stringToInt(ids[i]);
 				LGMUserGift upr = userGiftFind(id);
-				eventSend(upr.eventInfoName(), upr, e.m_error);
+				if (upr != null) eventSend(upr.eventInfoName(), upr, LGMError.errorUnknown);
 			}
 		}
 
@@ -1318,7 +1319,7 @@ namespace SELSALIO.Storage
 				for (int i=0; i<ids.Count; i++) {
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMGift g = giftFind(id);
-					eventSend(g.eventInfoName(), g, e.m_error);
+					if (g != null) eventSend(g.eventInfoName(), g, e.m_error);
 				}
 				return;
 			}
@@ -1351,7 +1352,7 @@ namespace SELSALIO.Storage
 			for (int i=0; i<ids.Count; i++) {
 				int id = LGCommon.stringToInt(ids[i]);
 				LGMGift g = gift(id);
-				eventSend(g.eventInfoName(), g, e.m_error);
+				if (g != null) eventSend(g.eventInfoName(), g, LGMError.errorUnknown);
 			}
 		}
 
