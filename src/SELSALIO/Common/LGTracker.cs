@@ -188,8 +188,7 @@ namespace SELSALIO.Common
             string text = WWW.EscapeURL(text1);
             string url = WWW.EscapeURL(text2);
             string cData = String.Format("<log><![CDATA[{0}{1}{2}]]></log>", WWW.EscapeURL(userText + "\n\n"), text, url);
-            string text3 = string.Empty;
-            text3 += data.toString();
+            string text3 = data.toString();
             text3 = text3.Replace("<log/>", cData);
             LGApplication.app().session().urlSend2(g_trackerUrl, text3, new Action<LGEvent>(onCrashLog));
         }
