@@ -385,12 +385,7 @@ namespace SELSALIO.Session
 			m_requestProxy.Clear();
 			foreach (LGSessionPack pack in m_packs)
 			{
-				for (int i = 0; i < pack.requestCount(); i++)
-				{
-					LGSessionRequest request = pack.request(i);
-					Hashtable pending = request.isServer() ? m_requestServer : m_requestProxy;
-					pending[request.m_id] = request;
-				}
+				pendingAdd(pack.request());
 			}
 		}
 
@@ -408,9 +403,15 @@ namespace SELSALIO.Session
 			LGSessionPack pack = LGSessionPack.lgPack();
 			pack.requestAdd(request);
 
+			pendingAdd(request);
+			return pack;
+		}
+
+		// the request waits for its answer by (server|proxy, id)
+		protected void pendingAdd(LGSessionRequest request)
+		{
 			Hashtable pending = request.isServer() ? m_requestServer : m_requestProxy;
 			pending[request.m_id] = request;
-			return pack;
 		}
 
 		protected LGSessionRequest send(string name, string path, LGData data, object receiver, Action<LGEvent> cb)
