@@ -568,12 +568,6 @@ namespace SELSALIO.Models
             {
                 m_update[dataPassword] = LGApplication.now();
                 _m_password = value;
-                if (m_id == lgMe().m_id)
-                {
-                    LGFileString fs = new LGFileString();
-                    fs.contentStringSet(_m_password);
-                    fs.save("userData/password");
-                }
             }
         }
 
@@ -645,7 +639,7 @@ namespace SELSALIO.Models
 
                 string str = String.Empty;
                 if (isMe())
-                    str = "http://img.gameportal.example/tools/photo.php?SetPhoto&key=" + LGApplication.app().session().key() + "&type=0";
+                    str = "https://img.gameportal.example/tools/photo.php?SetPhoto&key=" + LGApplication.app().session().key() + "&type=0";
                 else
                     str = String.Empty;
 
