@@ -48,9 +48,9 @@ public class LGTournament : MonoBehaviour
         }
         else
         {
-            tournamentURL = "http://tournament.example/tools/tournament.php";
+            tournamentURL = "https://tournament.example/tools/tournament.php";
             url = "http://tournament.example/static/tournament/bkozel2/bkozel2_";
-            actionUrl = "http://tournament.example/tools/action.php";
+            actionUrl = "https://tournament.example/tools/action.php";
         }
     }
 

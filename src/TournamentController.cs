@@ -38,7 +38,7 @@ public class TournamentController : LGVObject
 - Награды: Победитель 500.000 очков
 Билеты для участия в турнире можно получить в играх со ставкой более <color=red><b>1000</b></color> очков за комбинации <color=red><b>Москва</b></color> и <color=red><b>4 конца</b></color>";
 
-	string tournamentURL = "http://tournament.galvira.example/tools/tournament.php";
+	string tournamentURL = "https://tournament.galvira.example/tools/tournament.php";
 	string url = "http://tournament.galvira.example/static/tournament/bkozel2/bkozel2_";
 	string exchangeURL = "https://cgi.galvira.example/tools/v3_exchange.php";
 

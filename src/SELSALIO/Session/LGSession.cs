@@ -25,7 +25,7 @@ namespace SELSALIO.Session
 
 		protected static string eventRetry = "/event/session/retry";
 
-		public static string urlConfig = "http://cgi.galvira.example/tools/config.php";
+		public static string urlConfig = "https://cgi.galvira.example/tools/config.php";
 
 		protected const int m_retryMax = 5;
 		protected const long m_retryDelay = 3000;
