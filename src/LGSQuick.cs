@@ -13,7 +13,7 @@ public class LGSQuick : LGNavigatorScene, ILGNavbarSegue
     protected UIWidget m_collectionPlace;
 
     protected LGVBigTable m_bigTable = null;
-    protected RVQuickCollection m_collection = null;
+    protected LGVQuickCollection m_collection = null;
 
     protected UILabel m_suitable;
     protected UILabel m_allBlinds;
@@ -58,6 +58,7 @@ public class LGSQuick : LGNavigatorScene, ILGNavbarSegue
         loadToolbar("LGVToolbar", false);
 
         m_collectionPlace = find<UIWidget>("Collection");
+        m_collection = LGVQuickCollection.quickCollection(m_collectionPlace, this);
 
         m_bigTablePlace = find<UIWidget>("Table");
         m_bigTable = LGVBigTable.table(m_bigTablePlace,this);
@@ -408,7 +409,7 @@ public class LGSQuick : LGNavigatorScene, ILGNavbarSegue
     {
         logMsg("<color=green><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + this.GetType().ToString() + "</b></color> filterIndex = " + filterIndex);
 
-        m_collection.changeFilter(filterIndex);
+        m_collection.changeFilter(m_collection.m_filters[filterIndex]);
 
         updateFiltersNames();
 
