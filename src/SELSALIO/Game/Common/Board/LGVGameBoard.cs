@@ -21,7 +21,7 @@ namespace SELSALIO.Game.Common.Board
 					return;
 				
 				LGMBoard oldValue = _m_model;
-				_m_model = value;
+				_m_model = null;
 				
 				if(oldValue != null)
 				{
@@ -30,6 +30,7 @@ namespace SELSALIO.Game.Common.Board
 						destroy();
 					}
 				}
+				_m_model = value;
 				
 				if(_m_model != null)
 				{
@@ -261,12 +262,13 @@ namespace SELSALIO.Game.Common.Board
 					return;
 				
 				LGMBoardCell oldValue = _m_model;
-				_m_model = value;
+				_m_model = null;
 				
 				if(oldValue != null)
 				{
 					destroy();
 				}
+				_m_model = value;
 				
 				if(_m_model != null)
 				{
@@ -545,12 +547,13 @@ namespace SELSALIO.Game.Common.Board
 					return;
 				
 				LGMShashka oldValue = _m_model;
-				_m_model = value;
+				_m_model = null;
 				
 				if(oldValue != null)
 				{
 					destroy();
 				}
+				_m_model = value;
 				
 				if(_m_model != null)
 				{
