@@ -227,6 +227,7 @@ namespace SELSALIO.Game.Common
 				return;				
 			}
 			
+			if(m_states != null)
 			foreach(string obj in m_states.Keys)
 			{
 				skinDel(name, obj);
@@ -263,11 +264,11 @@ namespace SELSALIO.Game.Common
 			
 			if(m_state == state)
 			{
-				sprite.alpha = 0;
+				sprite.alpha = 1;
 			}
 			else
 			{
-				sprite.alpha = 1;
+				sprite.alpha = 0;
 			}
 		}
 		
@@ -305,7 +306,7 @@ namespace SELSALIO.Game.Common
 		
 		public bool isSkinShow(string name)
 		{
-			return (m_skins.ContainsKey(name) && (m_skins[name] as UIBasicSprite).gameObject.activeSelf);
+			return (m_skins.ContainsKey(name) && (m_skins[name] as UIBasicSprite).alpha > 0);
 		}
 		
 		public void fitSkin(string name, Vector3 rect)
